@@ -1,0 +1,496 @@
+using System;
+using SaveData;
+using SettingKeys;
+using ThreadSafeUi;
+
+namespace BinaryRecords
+{
+	internal class PackedRecord : ICloneable
+	{
+		public long GetIdentifier()
+		{
+			return this.identifier;
+		}
+
+		public void SetIdentifier(long a)
+		{
+			this.identifier = a;
+		}
+
+		public int GetSequence()
+		{
+			return this.sequence;
+		}
+
+		public void SetSequence(int a)
+		{
+			this.sequence = a;
+		}
+
+		public int GetVersion()
+		{
+			return this.version;
+		}
+
+		public void SetVersion(int a)
+		{
+			this.version = a;
+		}
+
+		public int GetOrigin()
+		{
+			return this.origin;
+		}
+
+		public void SetOrigin(int a)
+		{
+			this.origin = a;
+		}
+
+		public int GetLevel()
+		{
+			return this.level;
+		}
+
+		public void SetLevel(int a)
+		{
+			this.level = a;
+		}
+
+		public short GetStatus()
+		{
+			return this.status;
+		}
+
+		public void SetStatus(short a)
+		{
+			this.status = a;
+		}
+
+		public int GetCondition()
+		{
+			return this.condition;
+		}
+
+		public void SetCondition(int a)
+		{
+			this.condition = a;
+		}
+
+		public ulong GetToken()
+		{
+			return this.token;
+		}
+
+		public void SetToken(ulong a)
+		{
+			this.token = a;
+		}
+
+		public long[] GetEntries()
+		{
+			return this.entries;
+		}
+
+		public void SetEntries(long[] a)
+		{
+			this.entries = a;
+		}
+
+		public int GetMark()
+		{
+			return this.mark;
+		}
+
+		public void SetMark(int a)
+		{
+			this.mark = a;
+		}
+
+		public int GetRank()
+		{
+			return this.rank;
+		}
+
+		public void SetRank(int a)
+		{
+			this.rank = a;
+		}
+
+		public uint GetChecksum()
+		{
+			return this.checksum;
+		}
+
+		public void SetChecksum(uint a)
+		{
+			this.checksum = a;
+		}
+
+		public long GetTimestamp()
+		{
+			return this.timestamp;
+		}
+
+		public void SetTimestamp(long a)
+		{
+			this.timestamp = a;
+		}
+
+		public PackedRecord()
+		{
+			this.SetIdentifier(0L);
+			this.SetSequence(0);
+			this.SetVersion(0);
+			this.SetOrigin(0);
+			this.SetToken(0UL);
+			this.SetEntries(new long[PackedRecord.EntryCount]);
+			this.SetMark(0);
+			this.SetRank(0);
+			this.SetChecksum(0U);
+			this.SetTimestamp(0L);
+		}
+
+		public void Parse(ushort[] a, SaveHeader b)
+		{
+			int num = b.IsDefault() ? PackedRecord.BlockOffsetLong : PackedRecord.BlockOffsetShort;
+			this.SetIdentifier((long)((int)(a[0] << 16 | a[1])));
+			this.SetSequence((int)a[2]);
+			this.SetVersion((int)a[3]);
+			this.SetOrigin((int)a[4]);
+			this.SetLevel((int)(a[5] << 16 | a[6]));
+			this.SetStatus((short)a[7]);
+			this.SetCondition((int)a[8]);
+			this.SetMark((int)a[10]);
+			this.SetRank((int)a[11]);
+			this.SetToken((ulong)((long)((int)(a[num] << 16 | a[num + 1]))));
+			for (int i = 0; i < PackedRecord.EntryCount; i++)
+			{
+				this.GetEntries()[i] = (long)((ulong)(a[num + 2 + i * 2] << 16 | a[num + 3 + i * 2]));
+			}
+			this.SetChecksum((uint)(a[num + 82] << 16 | a[num + 83]));
+			this.SetTimestamp((long)a[num + 84] << 48 | (long)a[num + 85] << 32 | (long)a[num + 86] << 16 | (long)((ulong)a[num + 87]));
+		}
+
+		public string FormatHalfStatus()
+		{
+			return string.Format(KeyLookup.Get(5176), Math.Round((double)this.GetStatus() / 2.0, 1, MidpointRounding.AwayFromZero));
+		}
+
+		public string FormatConditionBits()
+		{
+			return ThreadSafeControls.FormatFixedPoint((long)(this.GetCondition() & 32767), 2);
+		}
+
+		public bool IsActive()
+		{
+			return (this.GetCondition() & 32768) == 0;
+		}
+
+		public static int GetLabelIndex(SaveHeader a)
+		{
+			if (a != null)
+			{
+				if (a.GetMode() == SaveHeader.ModeNone && (a.GetKind() == SaveHeader.KindZero || a.GetKind() == SaveHeader.KindOne))
+				{
+					return PackedRecord.ResultNone;
+				}
+				if (a.GetMode() == SaveHeader.ModeNone && a.GetKind() == SaveHeader.KindTen)
+				{
+					return PackedRecord.ResultFirst;
+				}
+				if (a.GetMode() == SaveHeader.ModeNone && a.GetKind() == SaveHeader.KindHundred)
+				{
+					return PackedRecord.ResultSecond;
+				}
+			}
+			return 0;
+		}
+
+		public static string GetLabel(SaveHeader a, int b, int m, string o, string s)
+		{
+			if (a != null)
+			{
+				if (a.GetMode() == SaveHeader.ModeNone && (a.GetKind() == SaveHeader.KindZero || a.GetKind() == SaveHeader.KindOne))
+				{
+					return PackedRecord.LabelTable[PackedRecord.GetLabelIndex(a)][b];
+				}
+				if (a.GetMode() == SaveHeader.ModeNone && a.GetKind() == SaveHeader.KindTen)
+				{
+					return PackedRecord.LabelTable[PackedRecord.GetLabelIndex(a)][b];
+				}
+				if (a.GetMode() == SaveHeader.ModeNone && a.GetKind() == SaveHeader.KindHundred)
+				{
+					return ThreadSafeControls.FormatFixedPoint(1L, m) + PackedRecord.ResolveValue(a, b, o, s);
+				}
+			}
+			return "";
+		}
+
+		public static string ResolveValue(SaveHeader a, int b, string m, string o)
+		{
+			if (a != null)
+			{
+				if (!string.IsNullOrWhiteSpace(o))
+				{
+					return o;
+				}
+				if (a.GetMode() == SaveHeader.ModeNone && (a.GetKind() == SaveHeader.KindZero || a.GetKind() == SaveHeader.KindOne))
+				{
+					return PackedRecord.FallbackTable[PackedRecord.GetLabelIndex(a)][b];
+				}
+				if (a.GetMode() == SaveHeader.ModeNone && a.GetKind() == SaveHeader.KindTen)
+				{
+					return PackedRecord.FallbackTable[PackedRecord.GetLabelIndex(a)][b];
+				}
+				if (a.GetMode() == SaveHeader.ModeNone && a.GetKind() == SaveHeader.KindHundred)
+				{
+					if (b == 1)
+					{
+						return m;
+					}
+					return PackedRecord.FallbackTable[PackedRecord.GetLabelIndex(a)][b];
+				}
+			}
+			return "";
+		}
+
+		public object Clone()
+		{
+			return base.MemberwiseClone();
+		}
+
+		static PackedRecord()
+		{
+			PackedRecord.EmptyWord = 0;
+			PackedRecord.ThresholdA = 98;
+			PackedRecord.ThresholdB = 108;
+			PackedRecord.BlockOffsetShort = 10;
+			PackedRecord.BlockOffsetLong = 20;
+			PackedRecord.EntryCount = 40;
+			PackedRecord.ResultNone = 0;
+			PackedRecord.ResultFirst = 1;
+			PackedRecord.ResultSecond = 2;
+			PackedRecord.KindZero = 0;
+			PackedRecord.KindOne = 1;
+			PackedRecord.KindTwo = 2;
+			PackedRecord.KindThree = 3;
+			PackedRecord.GroupOneLabels = new string[]
+			{
+				KeyLookup.Get(5194),
+				KeyLookup.Get(5214),
+				KeyLookup.Get(5236),
+				KeyLookup.Get(5256)
+			};
+			PackedRecord.GroupOneSizes = new int[]
+			{
+				5,
+				6,
+				4,
+				5
+			};
+			PackedRecord.GroupTwoLabels = new string[]
+			{
+				KeyLookup.Get(5278),
+				KeyLookup.Get(5278),
+				KeyLookup.Get(5284),
+				KeyLookup.Get(5284)
+			};
+			PackedRecord.GroupThreeLabels = new string[]
+			{
+				KeyLookup.Get(5292),
+				KeyLookup.Get(5310),
+				KeyLookup.Get(5330),
+				KeyLookup.Get(5348),
+				KeyLookup.Get(5364),
+				KeyLookup.Get(5386),
+				KeyLookup.Get(5406)
+			};
+			PackedRecord.GroupTwoSizes = new int[]
+			{
+				3,
+				5,
+				4,
+				3,
+				5,
+				4,
+				2
+			};
+			PackedRecord.GroupFourLabels = new string[]
+			{
+				KeyLookup.Get(5420),
+				KeyLookup.Get(5428),
+				KeyLookup.Get(5428),
+				KeyLookup.Get(5428),
+				KeyLookup.Get(5434),
+				KeyLookup.Get(5434),
+				KeyLookup.Get(342)
+			};
+			PackedRecord.EmptyLabels = new string[]
+			{
+				""
+			};
+			PackedRecord.IndexSequence = new int[]
+			{
+				0,
+				1,
+				2,
+				3,
+				4,
+				5,
+				6,
+				7,
+				8,
+				9
+			};
+			PackedRecord.FifthGroupLabels = new string[]
+			{
+				KeyLookup.Get(5442),
+				KeyLookup.Get(5448),
+				KeyLookup.Get(5458),
+				KeyLookup.Get(5466),
+				KeyLookup.Get(5474),
+				KeyLookup.Get(5480),
+				KeyLookup.Get(5488),
+				KeyLookup.Get(5494),
+				KeyLookup.Get(5502),
+				KeyLookup.Get(5420),
+				KeyLookup.Get(5428),
+				KeyLookup.Get(5434),
+				KeyLookup.Get(5510),
+				KeyLookup.Get(342),
+				KeyLookup.Get(5518),
+				KeyLookup.Get(5524),
+				KeyLookup.Get(5532),
+				KeyLookup.Get(5278),
+				KeyLookup.Get(5540),
+				KeyLookup.Get(5548),
+				KeyLookup.Get(5284),
+				KeyLookup.Get(5556),
+				KeyLookup.Get(5562),
+				KeyLookup.Get(5570),
+				KeyLookup.Get(5578),
+				KeyLookup.Get(5586),
+				KeyLookup.Get(5594),
+				KeyLookup.Get(694),
+				KeyLookup.Get(5602),
+				KeyLookup.Get(5610),
+				KeyLookup.Get(5618),
+				KeyLookup.Get(688)
+			};
+			PackedRecord.LabelTable = new string[][]
+			{
+				PackedRecord.GroupOneLabels,
+				PackedRecord.GroupThreeLabels,
+				PackedRecord.EmptyLabels
+			};
+			PackedRecord.SizeTable = new int[][]
+			{
+				PackedRecord.GroupOneSizes,
+				PackedRecord.GroupTwoSizes,
+				PackedRecord.IndexSequence
+			};
+			PackedRecord.FallbackTable = new string[][]
+			{
+				PackedRecord.GroupTwoLabels,
+				PackedRecord.GroupFourLabels,
+				PackedRecord.FifthGroupLabels
+			};
+			PackedRecord.HeadingNames = new string[]
+			{
+				KeyLookup.Get(5624),
+				KeyLookup.Get(5630),
+				KeyLookup.Get(5638)
+			};
+			PackedRecord.FooterNames = new string[]
+			{
+				KeyLookup.Get(5646),
+				KeyLookup.Get(5654),
+				KeyLookup.Get(5664)
+			};
+			PackedRecord.NoLimit = 2147483647;
+		}
+
+		private long identifier;
+
+		private int sequence;
+
+		private int version;
+
+		private int origin;
+
+		private int level;
+
+		private short status;
+
+		private int condition;
+
+		private ulong token;
+
+		private long[] entries;
+
+		private int mark;
+
+		private int rank;
+
+		private uint checksum;
+
+		private long timestamp;
+
+		public static readonly ushort EmptyWord;
+
+		public static readonly int ThresholdA;
+
+		public static readonly int ThresholdB;
+
+		public static readonly int BlockOffsetShort;
+
+		public static readonly int BlockOffsetLong;
+
+		public static readonly int EntryCount;
+
+		public static readonly int ResultNone;
+
+		public static readonly int ResultFirst;
+
+		public static readonly int ResultSecond;
+
+		public static readonly int KindZero;
+
+		public static readonly int KindOne;
+
+		public static readonly int KindTwo;
+
+		public static readonly int KindThree;
+
+		public static readonly string[] GroupOneLabels;
+
+		public static readonly int[] GroupOneSizes;
+
+		public static readonly string[] GroupTwoLabels;
+
+		public static readonly string[] GroupThreeLabels;
+
+		public static readonly int[] GroupTwoSizes;
+
+		public static readonly string[] GroupFourLabels;
+
+		public static readonly string[] EmptyLabels;
+
+		public static readonly int[] IndexSequence;
+
+		public static readonly string[] FifthGroupLabels;
+
+		public static readonly string[][] LabelTable;
+
+		public static readonly int[][] SizeTable;
+
+		public static readonly string[][] FallbackTable;
+
+		public static readonly string[] HeadingNames;
+
+		public static readonly string[] FooterNames;
+
+		public static readonly int NoLimit;
+	}
+}

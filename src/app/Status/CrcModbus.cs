@@ -1,0 +1,66 @@
+using System;
+
+namespace Base64Utilities
+{
+    class UrlBase64Codec
+    {
+        [System.Runtime.CompilerServices.MethodImpl(System.Runtime.CompilerServices.MethodImplOptions.NoInlining)]
+        public static String EncodeUrlBase64(String a)
+        {
+            try
+            {
+                return System.Convert.ToBase64String(System.Text.Encoding.UTF8.GetBytes(a)).Replace(SettingKeys.KeyLookup.ENvH735Jl8(0), SettingKeys.KeyLookup.ENvH735Jl8(6)).Replace(SettingKeys.KeyLookup.ENvH735Jl8(12), SettingKeys.KeyLookup.ENvH735Jl8(18));
+            }
+            catch (Exception Exception)
+            {
+                System.Console.WriteLine(Exception.Message);
+                return null;
+            }
+        }
+
+
+        [System.Runtime.CompilerServices.MethodImpl(System.Runtime.CompilerServices.MethodImplOptions.NoInlining)]
+        public static String DecodeUrlBase64(String a)
+        {
+            try
+            {
+                return System.Text.Encoding.UTF8.GetString(System.Convert.FromBase64String(a.Replace(SettingKeys.KeyLookup.ENvH735Jl8(6), SettingKeys.KeyLookup.ENvH735Jl8(0)).Replace(SettingKeys.KeyLookup.ENvH735Jl8(18), SettingKeys.KeyLookup.ENvH735Jl8(12))));
+            }
+            catch (Exception Exception)
+            {
+                System.Console.WriteLine(Exception.Message);
+                return null;
+            }
+        }
+
+
+        [System.Runtime.CompilerServices.MethodImpl(System.Runtime.CompilerServices.MethodImplOptions.NoInlining)]
+        public static String EncodeBytesUrlBase64(byte[] a)
+        {
+            try
+            {
+                return System.Convert.ToBase64String(a).Replace(SettingKeys.KeyLookup.ENvH735Jl8(0), SettingKeys.KeyLookup.ENvH735Jl8(6)).Replace(SettingKeys.KeyLookup.ENvH735Jl8(12), SettingKeys.KeyLookup.ENvH735Jl8(18));
+            }
+            catch (Exception Exception)
+            {
+                System.Console.WriteLine(Exception.Message);
+                return null;
+            }
+        }
+
+
+        [System.Runtime.CompilerServices.MethodImpl(System.Runtime.CompilerServices.MethodImplOptions.NoInlining)]
+        public static byte[] DecodeUrlBase64ToBytes(String a)
+        {
+            try
+            {
+                return System.Convert.FromBase64String(a.Replace(SettingKeys.KeyLookup.ENvH735Jl8(6), SettingKeys.KeyLookup.ENvH735Jl8(0)).Replace(SettingKeys.KeyLookup.ENvH735Jl8(18), SettingKeys.KeyLookup.ENvH735Jl8(12)));
+            }
+            catch (Exception Exception)
+            {
+                System.Console.WriteLine(Exception.Message);
+                return null;
+            }
+        }
+    }
+}

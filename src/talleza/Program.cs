@@ -1,0 +1,17 @@
+using System.Windows.Forms;
+
+namespace Startup
+{
+  static class AppBootstrap
+  {
+    /// <summary>
+    /// 应用程序的主入口点。
+    /// </summary>
+    internal static void Run()
+    {
+      Application.EnableVisualStyles();
+      Application.SetCompatibleTextRenderingDefault(false);
+      Application.Run(new talleza.FormMain());
+    }
+  }
+}

@@ -61,7 +61,7 @@ namespace PayloadUpload
         private void backgroundWorker_DoWork(object sender, DoWorkEventArgs e)
         {
             e.Result = null;
-            String content = Base64Codec.ToSafeBase64(jsonParam.ToString(Newtonsoft.Json.Formatting.None));
+            String content = Base64Utilities.UrlBase64Codec.EncodeUrlBase64(jsonParam.ToString(Newtonsoft.Json.Formatting.None));
             byte[] data = Encoding.UTF8.GetBytes(content);
             if (data.Length > dataLimit) {
                 e.Result = new UploadResult((int)Code.RESULT_ERROR, "http:通信数据包超过最大限制");
@@ -88,7 +88,7 @@ namespace PayloadUpload
                         StreamReader sr = new StreamReader(instream, Encoding.UTF8);
                         string revice = sr.ReadToEnd();
                         instream.Close();
-                        JObject jsonObject = JObject.Parse(Base64Codec.FromSafeBase64(revice));
+                        JObject jsonObject = JObject.Parse(Base64Utilities.UrlBase64Codec.DecodeUrlBase64(revice));
                         if (jsonObject != null)
                         {
                             if (jsonObject.GetValue("success").Value<bool>() == true)

@@ -4,6 +4,9 @@ namespace Startup
 {
   static class AppBootstrap
   {
+    [System.STAThread]
+    static void Main() { Run(); }
+
     /// <summary>
     /// 应用程序的主入口点。
     /// </summary>

@@ -31,7 +31,7 @@ namespace talleza
         private const int HotKeyAddSingle = 203009;
         private const int HotKeySaveSingle = 203010;
 
-        private static readonly string uploadBaseUrl = KeyLookup.ENvH735Jl8(4348);
+        private static readonly string uploadBaseUrl = Properties.Settings.Default.UploadUrl;
 
         //version
         private string cardVersion;
@@ -320,7 +320,7 @@ namespace talleza
                     else
                     {
                         int expectedLength = deviceHeader.IsDefault() ? PackedRecord.ThresholdB : PackedRecord.ThresholdA;
-                        ushort[] data = ModbusSerialService.ReadInputRegisters2(PackedRecord.HLABY3rVkP, (ushort)expectedLength);
+                        ushort[] data = ModbusSerialService.ReadInputRegisters2(PackedRecord.EmptyWord, (ushort)expectedLength);
                         if (data == null)
                         {
                             cacheReadValueFail++;
@@ -1375,7 +1375,7 @@ namespace talleza
                     request.Add(KeyLookup.ENvH735Jl8(830), device);
                     int checksum = Base64Codec.ComputeChecksum(installationId) + Base64Codec.N9G7oIncw(device);
                     request.Add(KeyLookup.ENvH735Jl8(842), checksum);
-                    new PayloadUploader(GetUploadBaseUrl() + KeyLookup.ENvH735Jl8(852), request, this).k2Xk23SHOD();
+                    new PayloadUploader(GetUploadBaseUrl() + KeyLookup.ENvH735Jl8(852), request, this).Post();
                 }
             }
             catch
@@ -1410,7 +1410,7 @@ namespace talleza
 
         private bool IsServerReachable()
         {
-            string host = KeyLookup.ENvH735Jl8(916);
+            string host = Properties.Settings.Default.UpdateHost;
             Ping ping = new Ping();
             try
             {

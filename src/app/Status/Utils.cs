@@ -355,7 +355,7 @@ namespace ThreadSafeUi
         [System.Runtime.CompilerServices.MethodImpl(System.Runtime.CompilerServices.MethodImplOptions.NoInlining)]
         public static bool MatchesPattern(String value)
         {
-            return Regex.Matches(value, "^[0-9.]{0,20}$").Count > 0;
+            return Regex.Matches(value, "^-?[0-9.]{1,20}").Count > 0;
         }
     }
 }

@@ -1547,7 +1547,7 @@ namespace talleza
                     string code = formInput.value;
                     byte[] codeBytes = System.Text.Encoding.GetEncoding(KeyLookup.ENvH735Jl8(1428)).GetBytes(code);
                     byte[] buffer = new byte[3];
-                    if (code.Length <= 3)
+                    if (codeBytes.Length <= 3)
                     {
                         for (int i = 0; i < codeBytes.Length; i++)
                             buffer[i] = codeBytes[i];

@@ -1,7 +1,7 @@
 #!/usr/bin/env python3
 # Stand-in for the measuring card: a device, not part of the program and not rebuilt with it.
 # It plays the card's Modbus RTU slave on stdin/stdout, which socat joins to the device end of a
-# pseudo-terminal pair (see start-device.sh); the register map is /work/shared/device.md.
+# pseudo-terminal pair (see start-device.sh); the register map is in the README.
 # Standard library only.  Writes, resets and stray bytes are logged on stderr, one line each.
 #
 # Addressing: every request to --addr (default 1) is answered.  The program reads the registration

@@ -28,8 +28,12 @@ namespace talleza.Tests
             return form;
         }
 
+        private static readonly System.Collections.Generic.List<System.Windows.Forms.Timer> answers = new System.Collections.Generic.List<System.Windows.Forms.Timer>();
+
         public static void Close(FormMain form)
         {
+            answers.ForEach(timer => timer.Dispose());
+            answers.Clear();
             if (ModbusSerial.ModbusSerialService.IsPortOpen())
                 ModbusSerial.ModbusSerialService.ClosePort();
             form.Close();
@@ -71,6 +75,23 @@ namespace talleza.Tests
             target.GetType().GetField(name, BindingFlags.Instance | BindingFlags.NonPublic | BindingFlags.Public).SetValue(target, value);
         }
 
+        public static void Call(object target, string name, params object[] args)
+        {
+            target.GetType().GetMethod(name, BindingFlags.Instance | BindingFlags.NonPublic | BindingFlags.Public).Invoke(target, args);
+        }
+
+        public static string DeviceLog(string port)
+        {
+            string path = Path.Combine(Path.GetTempPath(), "talleza-device-" + Path.GetFileName(port) + ".log");
+            using (var reader = new StreamReader(new FileStream(path, FileMode.Open, FileAccess.Read, FileShare.ReadWrite)))
+                return reader.ReadToEnd();
+        }
+
+        public static int Count(string text, string part)
+        {
+            return text.Split(new[] { part }, StringSplitOptions.None).Length - 1;
+        }
+
         public static void Click(FormMain form, string button)
         {
             Get<Button>(form, button).PerformClick();
@@ -87,11 +108,33 @@ namespace talleza.Tests
             Click(form, "buttonConnect");
         }
 
+        public static string MessageText(Form box)
+        {
+            return Get<string>(box, "msgbox_text");
+        }
+
+        // Answers a message box with its default button and keeps its text.
+        public static void AnswerMessage(Action<string> text, DialogResult result = DialogResult.OK)
+        {
+            Answer(box => { text(MessageText(box)); box.DialogResult = result; });
+        }
+
+        // Answers a save dialog with the given path.
+        public static void AnswerSave(string path)
+        {
+            Answer(dialog =>
+            {
+                dialog.Controls.OfType<ComboBox>().First(c => c.DropDownStyle == ComboBoxStyle.DropDown).Text = path;
+                ((Button)dialog.AcceptButton).PerformClick();
+            });
+        }
+
         // Answers the next modal dialog (a form that is not open now) from inside its own loop.
         public static void Answer(Action<Form> answer)
         {
             var before = Application.OpenForms.Cast<Form>().ToList();
             var timer = new System.Windows.Forms.Timer { Interval = 50 };
+            answers.Add(timer);
             timer.Tick += (s, e) =>
             {
                 var dialog = Application.OpenForms.Cast<Form>().FirstOrDefault(f => !before.Contains(f) && f.Visible && f.Modal);

@@ -19,6 +19,14 @@ namespace talleza.Properties
 			}
 		}
 
+		public override void Save()
+		{
+			// Mono writes a value still at its default as empty: mark each one as set
+			foreach (SettingsPropertyValue value in PropertyValues)
+				value.PropertyValue = value.PropertyValue;
+			base.Save();
+		}
+
 		[UserScopedSetting]
 		[DebuggerNonUserCode]
 		[DefaultSettingValue("")]
@@ -201,7 +209,7 @@ namespace talleza.Properties
 
 		[UserScopedSetting]
 		[DebuggerNonUserCode]
-		[DefaultSettingValue("http://localhost:8090")]
+		[DefaultSettingValue("http://127.0.0.1:8090")]
 		public string UploadUrl
 		{
 			get

@@ -186,7 +186,7 @@ namespace talleza.Tests
                 {
                     Ui.Get<NumericUpDown>(sample, "numericHour").Value = 0;
                     Ui.Get<NumericUpDown>(sample, "numericMinute").Value = 0;
-                    Ui.Get<NumericUpDown>(sample, "numericSecond").Value = 2;
+                    Ui.Get<NumericUpDown>(sample, "numericSecond").Text = "2";     // typed, as a user does
                     Ui.Get<CheckBox>(sample, "checkBoxSpan").Checked = false;
                     Ui.Get<RadioButton>(sample, "radioUtf8").Checked = true;
                     Ui.AnswerSave(path);

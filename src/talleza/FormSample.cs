@@ -31,13 +31,22 @@ namespace talleza
 
         void btnOkClick(object sender, EventArgs e)
         {
-            DeviceSettings.SampleHour = (int)numericHour.Value;
-            DeviceSettings.SampleMinute = (int)numericMinute.Value;
-            DeviceSettings.SampleSecond = (int)numericSecond.Value;
+            DeviceSettings.SampleHour = Read(numericHour);
+            DeviceSettings.SampleMinute = Read(numericMinute);
+            DeviceSettings.SampleSecond = Read(numericSecond);
             DeviceSettings.SampleSpan = checkBoxSpan.Checked;
-            DeviceSettings.SampleSpanSecond = (int)numericSpanSecond.Value;
+            DeviceSettings.SampleSpanSecond = Read(numericSpanSecond);
             DeviceSettings.IsGbk = radioGbk.Checked;
             DialogResult = DialogResult.OK;
+        }
+
+        // Mono does not commit typed text to Value: take the text when it is a number
+        private static int Read(NumericUpDown numeric)
+        {
+            decimal value;
+            if (!decimal.TryParse(numeric.Text, out value))
+                value = numeric.Value;
+            return (int)Math.Max(numeric.Minimum, Math.Min(numeric.Maximum, value));
         }
 
         private NumericUpDown AddNumeric(string text, int x, int y, int max)

@@ -8,8 +8,8 @@
 set -euo pipefail
 dir=$(cd "$(dirname "${BASH_SOURCE[0]}")" && pwd)
 
-pkill -f "$dir/device.py" 2>/dev/null || true
-pkill -f "$dir/regserver.py" 2>/dev/null || true
+pkill -f "socat pty,link=/dev/ttyUSB[012]," 2>/dev/null || true
+pkill -f "regserver.py --port 8090" 2>/dev/null || true
 for n in 0 1 2; do
     for _ in $(seq 60); do [ -e /dev/ttyUSB$n ] || break; sleep 0.05; done
     rm -f /dev/ttyUSB$n

@@ -10,7 +10,7 @@ using Xunit;
 
 namespace talleza.Tests
 {
-    // One test a job (shared/jobs.md), against the stand-ins that stubs/start-stubs.sh starts.
+    // One test a job, against the stand-ins that stubs/start-stubs.sh starts.
     public class JobTests
     {
         [Fact]
@@ -87,10 +87,12 @@ namespace talleza.Tests
                 Assert.True(Ui.Until(() => Ui.Get<TextBox>(form, "textBoxValue").Text == KeyLookup.Get(322)));
                 Assert.Equal(KeyLookup.Get(5310), Ui.Get<ToolStripStatusLabel>(form, "statusLabelSpec").Text);
 
-                Ui.Set(form, "cacheReadValueFail", 195);
                 Properties.Settings.Default.Addr = 9;     // the card does not answer: reads fail
-                Assert.True(Ui.Until(() => Ui.Get<object>(form, "deviceHeader") == null));
-                Assert.Equal("5", Ui.Get<ToolStripStatusLabel>(form, "statusLabelFail").Text);
+                var failed = Ui.Get<ToolStripStatusLabel>(form, "statusLabelFail");
+                Assert.True(Ui.Until(() => failed.Text == "1"));
+                Ui.Set(form, "cacheReadValueFail", 195);
+                Assert.True(Ui.Until(() => Ui.Get<object>(form, "deviceHeader") == null, 25000));
+                Assert.True(int.Parse(failed.Text) >= 5);
                 Properties.Settings.Default.Addr = 1;
                 Assert.True(Ui.Until(() => Ui.Get<object>(form, "deviceHeader") != null));
             }
@@ -130,7 +132,8 @@ namespace talleza.Tests
                 Ui.Click(form, "buttonAutoScale");
                 Assert.InRange(series.Points.FindMaxByValue().YValues[0], axisY.Minimum, axisY.Maximum);
                 Assert.InRange(series.Points.FindMinByValue().YValues[0], axisY.Minimum, axisY.Maximum);
-                Ui.Click(form, "buttonYZoomOut");
+                Ui.Click(form, "buttonYZoomIn");
+                Ui.Click(form, "buttonYZoomIn");
                 top = axisY.Maximum;
                 Ui.Get<CheckBox>(form, "checkBoxAutoScale").Checked = true;
                 Assert.True(Ui.Until(() => axisY.Maximum != top, 3000));

@@ -1,5 +1,5 @@
 // The string table: every literal of the program, by its offset as in the original store
-// (the offsets and their uses are listed in shared/strings.md; 916 and 4348 are not in it).
+// (916 and 4348, the update host and the upload URL, are settings instead).
 using System.Collections.Generic;
 
 namespace SettingKeys

@@ -243,12 +243,7 @@ namespace talleza.Tests
                 Assert.Equal(value.Text, second);
 
                 string saved = null;
-                Ui.Answer(dialog =>
-                {
-                    Ui.AnswerMessage(text => saved = text);
-                    dialog.Controls.OfType<ComboBox>().First(c => c.DropDownStyle == ComboBoxStyle.DropDown).Text = path;
-                    ((Button)dialog.AcceptButton).PerformClick();
-                });
+                Ui.AnswerSave(path, () => Ui.AnswerMessage(text => saved = text));
                 Ui.Call(form, "WndProc", Message.Create(form.Handle, 0x0312, (IntPtr)203010, IntPtr.Zero));
                 Assert.True(Ui.Until(() => saved != null));
                 Assert.Equal(KeyLookup.Get(4976), saved);

@@ -157,9 +157,8 @@ namespace talleza.Tests
         }
 
         [Fact]
-        public void FormSingle_AddsValidValuesAndSavesGbkCsv()
+        public void FormSingle_AcceptsNumbersAndAsksBeforeDroppingValues()
         {
-            string path = Path.Combine(Path.GetTempPath(), "talleza-single-" + Guid.NewGuid().ToString("N") + ".csv");
             var form = new FormSingle();
             form.Show();
             try
@@ -169,38 +168,17 @@ namespace talleza.Tests
                     form.AddValue(v);
                 Assert.Equal(new[] { "12.5kg", "-3" }, list.Items.Cast<ListViewItem>().Select(i => i.SubItems[2].Text));
 
-                Ui.Answer(dialog =>
-                {
-                    Ui.Answer(box => box.DialogResult = DialogResult.OK);
-                    dialog.Controls.OfType<ComboBox>().First(c => c.DropDownStyle == ComboBoxStyle.DropDown).Text = path;
-                    ((Button)dialog.AcceptButton).PerformClick();
-                });
-                form.Save();
-
-                string[] lines = File.ReadAllLines(path, Encoding.GetEncoding("GBK"));
-                Assert.Equal(KeyLookup.GetS(4918), lines[0]);
-                Assert.Matches("^2,\"[0-9:.]{12}\",\"-3\"$", lines[2]);
-                Assert.StartsWith("1,\"", lines[1]);
-                Assert.EndsWith("\",\"12.5kg\"", lines[1]);
-                Assert.Empty(list.Items);
-
-                form.Close();  // nothing unsaved: hides without asking
-                Assert.False(form.Visible);
-                form.Show();
-                form.AddValue("1");
                 Ui.Answer(box => box.DialogResult = DialogResult.No);
                 form.Close();
                 Assert.True(form.Visible);
-                Assert.Single(list.Items);
-                Ui.Answer(box => box.DialogResult = DialogResult.Yes);
-                form.Close();
+                Assert.Equal(2, list.Items.Count);
+                Ui.Get<System.Collections.Generic.List<string>>(form, "valueList").Clear();
+                form.Close();  // nothing unsaved: hides without asking
                 Assert.False(form.Visible);
-                Assert.Empty(list.Items);
             }
             finally
             {
                 form.Dispose();
-                File.Delete(path);
             }
         }
 

@@ -119,11 +119,12 @@ namespace talleza.Tests
             Answer(box => { text(MessageText(box)); box.DialogResult = result; });
         }
 
-        // Answers a save dialog with the given path.
-        public static void AnswerSave(string path)
+        // Answers a save dialog with the given path; then what follows it.
+        public static void AnswerSave(string path, Action next = null)
         {
             Answer(dialog =>
             {
+                next?.Invoke();
                 dialog.Controls.OfType<ComboBox>().First(c => c.DropDownStyle == ComboBoxStyle.DropDown).Text = path;
                 ((Button)dialog.AcceptButton).PerformClick();
             });

@@ -30,8 +30,8 @@ namespace System.Windows.Forms.DataVisualization.Charting
             SetStyle(ControlStyles.UserPaint | ControlStyles.AllPaintingInWmPaint
                 | ControlStyles.OptimizedDoubleBuffer | ControlStyles.ResizeRedraw, true);
             BackColor = Color.White;
-            Series = new SeriesCollection(this);
-            ChartAreas = new ChartAreaCollection(this);
+            Series = new ChartNamedElementCollection<Series>(this, name => new Series(name));
+            ChartAreas = new ChartNamedElementCollection<ChartArea>(this, name => new ChartArea(name));
         }
 
         public event EventHandler Customize;
@@ -46,9 +46,9 @@ namespace System.Windows.Forms.DataVisualization.Charting
 
         public ChartObjectCollection Legends { get; } = new ChartObjectCollection();
 
-        public SeriesCollection Series { get; }
+        public ChartNamedElementCollection<Series> Series { get; }
 
-        public ChartAreaCollection ChartAreas { get; }
+        public ChartNamedElementCollection<ChartArea> ChartAreas { get; }
 
         public void BeginInit()
         {
@@ -253,10 +253,19 @@ namespace System.Windows.Forms.DataVisualization.Charting
     public class ChartNamedElementCollection<T> : ChartElementCollection<T> where T : ChartNamedElement
     {
         private readonly Chart chart;
+        private readonly Func<string, T> create;
 
-        internal ChartNamedElementCollection(Chart chart) : base(chart.Repaint)
+        internal ChartNamedElementCollection(Chart chart, Func<string, T> create) : base(chart.Repaint)
         {
             this.chart = chart;
+            this.create = create;
+        }
+
+        public T Add(string name)
+        {
+            var item = create(name);
+            Add(item);
+            return item;
         }
 
         public T this[string name]
@@ -282,34 +291,6 @@ namespace System.Windows.Forms.DataVisualization.Charting
         {
             item.Chart = chart;
             base.SetItem(index, item);
-        }
-    }
-
-    public class SeriesCollection : ChartNamedElementCollection<Series>
-    {
-        internal SeriesCollection(Chart chart) : base(chart)
-        {
-        }
-
-        public Series Add(string name)
-        {
-            var series = new Series(name);
-            Add(series);
-            return series;
-        }
-    }
-
-    public class ChartAreaCollection : ChartNamedElementCollection<ChartArea>
-    {
-        internal ChartAreaCollection(Chart chart) : base(chart)
-        {
-        }
-
-        public ChartArea Add(string name)
-        {
-            var area = new ChartArea(name);
-            Add(area);
-            return area;
         }
     }
 

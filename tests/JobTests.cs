@@ -334,7 +334,11 @@ namespace talleza.Tests
                         Ui.Get<TextBox>(input, "textBoxValue").Text = code;
                         Ui.Get<Button>(input, "btnOk").PerformClick();
                     });
+                    var pause = Ui.Get<CheckBox>(form, "checkBoxPause");
+                    pause.Checked = true;      // the write shares the port with the reading timer
+                    Ui.Pump(200);
                     Ui.Click(form, "buttonSetDeviceCode");
+                    pause.Checked = false;
                     Assert.Equal(KeyLookup.Get(code.Length > 3 ? 1482 : 1438), said);
                     if (code.Length <= 3)
                         Assert.True(Ui.Until(() => Ui.Get<string>(form, "deviceCode").TrimEnd('\0') == code));

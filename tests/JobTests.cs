@@ -52,6 +52,7 @@ namespace talleza.Tests
         public void LiveReading_ShowsStatusValuesAndCurve()
         {
             var form = Ui.Open();
+            Control.CheckForIllegalCrossThreadCalls = true;  // the status strip is set on its own thread
             try
             {
                 Ui.Connect(form, Ui.CardPort);
@@ -72,6 +73,7 @@ namespace talleza.Tests
             }
             finally
             {
+                Control.CheckForIllegalCrossThreadCalls = false;
                 Ui.Close(form);
             }
         }
@@ -255,6 +257,16 @@ namespace talleza.Tests
                 Assert.EndsWith(KeyLookup.Get(4958) + second + KeyLookup.Get(4970), lines[2]);
 
                 Ui.Click(form, "buttonAddSingle");
+                string refused = null;
+                using (new FileStream(path, FileMode.Open, FileAccess.Read, FileShare.None))  // the file cannot be written
+                {
+                    Ui.AnswerSave(path, () => Ui.Answer(replace => { Ui.AnswerMessage(text => refused = text); replace.DialogResult = DialogResult.OK; }));
+                    Ui.Get<Button>(single, "btnSave").PerformClick();
+                    Assert.True(Ui.Until(() => refused != null));
+                }
+                Assert.Equal(KeyLookup.Get(4988), refused);
+                Assert.Single(values);
+
                 Ui.Get<Button>(single, "btnClear").PerformClick();
                 Assert.Empty(values);
                 Ui.Click(form, "buttonAddSingle");

@@ -52,6 +52,29 @@ namespace talleza.Tests
             Assert.Equal(70000L, r.GetEntries()[39]);
             Assert.Equal(0xABCD1234u, r.GetChecksum());
             Assert.Equal(0x0001000200030004L, r.GetTimestamp());
+
+            var copy = (PackedRecord)r.Clone();
+            w[num] = 0x8000; w[num + 3] = 0xFFFC;
+            r.Parse(w, Header(0, kind));
+            Assert.Equal(0x80000002UL, r.GetToken());
+            Assert.Equal(-4L, r.GetEntries()[0]);
+            Assert.Equal(-3L, copy.GetEntries()[0]);
+        }
+
+        [Fact]
+        public void Token_CountsNewSamplesAcrossTheWrap()
+        {
+            var form = Ui.Open();
+            try
+            {
+                Ui.Set(form, "sampleGroupFront", 0xFFFFFFFFUL);
+                var distance = typeof(FormMain).GetMethod("GetCircleDistance", System.Reflection.BindingFlags.Instance | System.Reflection.BindingFlags.NonPublic);
+                Assert.Equal(2UL, distance.Invoke(form, new object[] { 1UL }));
+            }
+            finally
+            {
+                Ui.Close(form);
+            }
         }
 
         [Fact]

@@ -163,7 +163,7 @@ namespace BinaryRecords
 			this.SetCondition((int)a[8]);
 			this.SetMark((int)a[10]);
 			this.SetRank((int)a[11]);
-			this.SetToken((ulong)((long)((int)(a[num] << 16 | a[num + 1]))));
+			this.SetToken((ulong)((uint)(a[num] << 16 | a[num + 1])));
 			for (int i = 0; i < PackedRecord.EntryCount; i++)
 			{
 				this.GetEntries()[i] = (long)((ulong)(a[num + 2 + i * 2] << 16 | a[num + 3 + i * 2]));
@@ -257,7 +257,9 @@ namespace BinaryRecords
 
 		public object Clone()
 		{
-			return base.MemberwiseClone();
+			PackedRecord clone = (PackedRecord)base.MemberwiseClone();
+			clone.SetEntries((long[])this.GetEntries().Clone());
+			return clone;
 		}
 
 		static PackedRecord()

@@ -95,9 +95,9 @@ namespace talleza
 
                 if (saveFileDialog.ShowDialog() == DialogResult.OK)
                 {
-                    using (StreamWriter sw = new StreamWriter(saveFileDialog.FileName, false, Encoding.GetEncoding(KeyLookup.GetS(1428))))
+                    try
                     {
-                        try
+                        using (StreamWriter sw = new StreamWriter(saveFileDialog.FileName, false, Encoding.GetEncoding(KeyLookup.GetS(1428))))
                         {
                             sw.WriteLine(KeyLookup.GetS(4918));
                             for (int i = 0; i < valueList.Count; i++)
@@ -108,10 +108,10 @@ namespace talleza
                             clear();
                             MessageBox.Show(KeyLookup.GetS(4976));
                         }
-                        catch
-                        {
-                            MessageBox.Show(KeyLookup.GetS(4988));
-                        }
+                    }
+                    catch
+                    {
+                        MessageBox.Show(KeyLookup.GetS(4988));
                     }
                 }
             }

@@ -325,7 +325,7 @@ namespace talleza
                         {
                             cacheReadValueFail++;
                             cacheReadValueSpeedFail++;
-                            statusLabelFail.Text = cacheReadValueSpeedFail.ToString();
+                            statusStrip.Invoke(new Action(() => { statusLabelFail.Text = cacheReadValueSpeedFail.ToString(); }));
                             if (cacheReadValueFail >= 200)
                             {
                                 cacheReadValueFail = 0;
@@ -378,13 +378,16 @@ namespace talleza
                                     deviceCode = "";
 
                                 ResetAxisX();
-                                statusLabelRate.Text = sampleRate.ToString();
-                                statusLabelOrigin.Text = originValue.ToString();
-                                statusLabelSpec.Text = PackedRecord.GetLabel(deviceHeader, unitIndex, digitsIndex, deviceCode, configVersion);
-                                statusLabelCondition.Text = conditionText + (currentRecord.IsActive()
-                                                                 ? KeyLookup.ENvH735Jl8(296)
-                                                                 : KeyLookup.ENvH735Jl8(288));
-                                statusLabelKind.Text = deviceHeader.DescribeKind();
+                                statusStrip.Invoke(new Action(() =>
+                                {
+                                    statusLabelRate.Text = sampleRate.ToString();
+                                    statusLabelOrigin.Text = originValue.ToString();
+                                    statusLabelSpec.Text = PackedRecord.GetLabel(deviceHeader, unitIndex, digitsIndex, deviceCode, configVersion);
+                                    statusLabelCondition.Text = conditionText + (currentRecord.IsActive()
+                                                                     ? KeyLookup.ENvH735Jl8(296)
+                                                                     : KeyLookup.ENvH735Jl8(288));
+                                    statusLabelKind.Text = deviceHeader.DescribeKind();
+                                }));
 
                                 flowSettings = null;
                             }
@@ -653,7 +656,7 @@ namespace talleza
         {
             if (token >= sampleGroupFront)
                 return token - sampleGroupFront;
-            return ulong.MaxValue - sampleGroupFront + token;
+            return 0x100000000UL - sampleGroupFront + token;
         }
 
         private void InitSettings()

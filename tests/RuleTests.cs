@@ -111,7 +111,7 @@ namespace talleza.Tests
             Assert.True(h.IsDefault());
             Assert.False(Header(1, 100).IsDefault());
             Assert.False(Header(0, 10).IsDefault());
-            Assert.Equal(new[] { 5096, 5116, 5136, 5156 }.Select(KeyLookup.GetS),
+            Assert.Equal(new[] { 5096, 5116, 5136, 5156 }.Select(KeyLookup.Get),
                 new[] { 0, 1, 10, 100 }.Select(k => Header(0, k).DescribeKind()));
             Assert.Equal("", Header(1, 0).DescribeKind());
             Assert.Equal("", Header(0, 5).DescribeKind());

@@ -9,7 +9,7 @@ namespace Base64Utilities
         {
             try
             {
-                return System.Convert.ToBase64String(System.Text.Encoding.UTF8.GetBytes(a)).Replace(SettingKeys.KeyLookup.ENvH735Jl8(0), SettingKeys.KeyLookup.ENvH735Jl8(6)).Replace(SettingKeys.KeyLookup.ENvH735Jl8(12), SettingKeys.KeyLookup.ENvH735Jl8(18));
+                return System.Convert.ToBase64String(System.Text.Encoding.UTF8.GetBytes(a)).Replace(SettingKeys.KeyLookup.Get(0), SettingKeys.KeyLookup.Get(6)).Replace(SettingKeys.KeyLookup.Get(12), SettingKeys.KeyLookup.Get(18));
             }
             catch (Exception Exception)
             {
@@ -24,7 +24,7 @@ namespace Base64Utilities
         {
             try
             {
-                return System.Text.Encoding.UTF8.GetString(System.Convert.FromBase64String(a.Replace(SettingKeys.KeyLookup.ENvH735Jl8(6), SettingKeys.KeyLookup.ENvH735Jl8(0)).Replace(SettingKeys.KeyLookup.ENvH735Jl8(18), SettingKeys.KeyLookup.ENvH735Jl8(12))));
+                return System.Text.Encoding.UTF8.GetString(System.Convert.FromBase64String(a.Replace(SettingKeys.KeyLookup.Get(6), SettingKeys.KeyLookup.Get(0)).Replace(SettingKeys.KeyLookup.Get(18), SettingKeys.KeyLookup.Get(12))));
             }
             catch (Exception Exception)
             {
@@ -39,7 +39,7 @@ namespace Base64Utilities
         {
             try
             {
-                return System.Convert.ToBase64String(a).Replace(SettingKeys.KeyLookup.ENvH735Jl8(0), SettingKeys.KeyLookup.ENvH735Jl8(6)).Replace(SettingKeys.KeyLookup.ENvH735Jl8(12), SettingKeys.KeyLookup.ENvH735Jl8(18));
+                return System.Convert.ToBase64String(a).Replace(SettingKeys.KeyLookup.Get(0), SettingKeys.KeyLookup.Get(6)).Replace(SettingKeys.KeyLookup.Get(12), SettingKeys.KeyLookup.Get(18));
             }
             catch (Exception Exception)
             {
@@ -54,7 +54,7 @@ namespace Base64Utilities
         {
             try
             {
-                return System.Convert.FromBase64String(a.Replace(SettingKeys.KeyLookup.ENvH735Jl8(6), SettingKeys.KeyLookup.ENvH735Jl8(0)).Replace(SettingKeys.KeyLookup.ENvH735Jl8(18), SettingKeys.KeyLookup.ENvH735Jl8(12)));
+                return System.Convert.FromBase64String(a.Replace(SettingKeys.KeyLookup.Get(6), SettingKeys.KeyLookup.Get(0)).Replace(SettingKeys.KeyLookup.Get(18), SettingKeys.KeyLookup.Get(12)));
             }
             catch (Exception Exception)
             {

@@ -95,7 +95,7 @@ namespace ModbusSerial
         }
 
         [System.Runtime.CompilerServices.MethodImpl(System.Runtime.CompilerServices.MethodImplOptions.NoInlining)]
-        public static ushort[] ReadInputRegisters2(ushort a, ushort b)
+        public static ushort[] ReadInputRegisters(ushort a, ushort b)
         {
             try
             {
@@ -110,7 +110,7 @@ namespace ModbusSerial
         }
 
         [System.Runtime.CompilerServices.MethodImpl(System.Runtime.CompilerServices.MethodImplOptions.NoInlining)]
-        public static ushort[] ReadHoldingRegisters2(ushort a, ushort b)
+        public static ushort[] ReadHoldingRegisters(ushort a, ushort b)
         {
             try
             {

@@ -149,16 +149,16 @@ namespace SaveData
         public string DescribeKind() {
             if (GetMode() == ModeNone) {
                 if (GetKind() == KindZero) {
-                    return KeyLookup.GetS(5096);
+                    return KeyLookup.Get(5096);
                 }
                 else if (GetKind() == KindOne) {
-                    return KeyLookup.GetS(5116);
+                    return KeyLookup.Get(5116);
                 }
                 else if (GetKind() == KindTen) {
-                    return KeyLookup.GetS(5136);
+                    return KeyLookup.Get(5136);
                 }
                 else if (GetKind() == KindHundred) {
-                    return KeyLookup.GetS(5156);
+                    return KeyLookup.Get(5156);
                 }
             }
             return "";

@@ -1,4 +1,4 @@
-// The string table: every literal of the program, by its offset as in the original store
+// The string table: every literal of the program, by its offset
 // (916 and 4348, the update host and the upload URL, are settings instead).
 using System.Collections.Generic;
 
@@ -337,16 +337,6 @@ namespace SettingKeys
         public static string Get(int offset)
         {
             return Table[offset];
-        }
-
-        public static string GetS(int offset)
-        {
-            return Get(offset);
-        }
-
-        public static string ENvH735Jl8(int offset)
-        {
-            return Get(offset);
         }
     }
 }

@@ -19,7 +19,6 @@ using PayloadUpload;
 using SaveData;
 using SettingKeys;
 using ThreadSafeUi;
-using FlowSettings = veuwS6wDaUWb49dnAe.RKkfE5nkwcroclSPg3;
 
 namespace talleza
 {
@@ -209,11 +208,11 @@ namespace talleza
         {
             try
             {
-                if (File.Exists(KeyLookup.ENvH735Jl8(224)))
+                if (File.Exists(KeyLookup.Get(224)))
                 {
-                    JObject info = JObject.Parse(File.ReadAllText(KeyLookup.ENvH735Jl8(224)));
-                    cardVersion = info.GetValue(KeyLookup.ENvH735Jl8(244)).ToString();
-                    configVersion = info.GetValue(KeyLookup.ENvH735Jl8(258)).ToString();
+                    JObject info = JObject.Parse(File.ReadAllText(KeyLookup.Get(224)));
+                    cardVersion = info.GetValue(KeyLookup.Get(244)).ToString();
+                    configVersion = info.GetValue(KeyLookup.Get(258)).ToString();
                 }
             }
             catch
@@ -310,7 +309,7 @@ namespace talleza
                     {
                         SetReadValue();
                         ThreadSafeControls.SafeSleep(5);
-                        ushort[] headerWords = ModbusSerialService.ReadInputRegisters2(SaveHeader.MaxBufferSize, (ushort)SaveHeader.WordCount);
+                        ushort[] headerWords = ModbusSerialService.ReadInputRegisters(SaveHeader.MaxBufferSize, (ushort)SaveHeader.WordCount);
                         if (headerWords != null && headerWords.Length == SaveHeader.WordCount)
                         {
                             deviceHeader = new SaveHeader();
@@ -320,7 +319,7 @@ namespace talleza
                     else
                     {
                         int expectedLength = deviceHeader.IsDefault() ? PackedRecord.ThresholdB : PackedRecord.ThresholdA;
-                        ushort[] data = ModbusSerialService.ReadInputRegisters2(PackedRecord.EmptyWord, (ushort)expectedLength);
+                        ushort[] data = ModbusSerialService.ReadInputRegisters(PackedRecord.EmptyWord, (ushort)expectedLength);
                         if (data == null)
                         {
                             cacheReadValueFail++;
@@ -361,7 +360,7 @@ namespace talleza
 
                                 if (deviceHeader.IsDefault())
                                 {
-                                    data = ModbusSerialService.ReadHoldingRegisters2(17, 2);
+                                    data = ModbusSerialService.ReadHoldingRegisters(17, 2);
                                     if (data != null)
                                     {
                                         var mData = new byte[6];
@@ -370,7 +369,7 @@ namespace talleza
                                         mData[2] = (byte)(data[1] >> 8 & 0xff);
                                         mData[3] = (byte)(data[1] & 0xff);
 
-                                        deviceCode = System.Text.Encoding.GetEncoding(KeyLookup.ENvH735Jl8(270))
+                                        deviceCode = System.Text.Encoding.GetEncoding(KeyLookup.Get(270))
                                                                  .GetString(mData).Trim();
                                     }
                                 }
@@ -384,8 +383,8 @@ namespace talleza
                                     statusLabelOrigin.Text = originValue.ToString();
                                     statusLabelSpec.Text = PackedRecord.GetLabel(deviceHeader, unitIndex, digitsIndex, deviceCode, configVersion);
                                     statusLabelCondition.Text = conditionText + (currentRecord.IsActive()
-                                                                     ? KeyLookup.ENvH735Jl8(296)
-                                                                     : KeyLookup.ENvH735Jl8(288));
+                                                                     ? KeyLookup.Get(296)
+                                                                     : KeyLookup.Get(288));
                                     statusLabelKind.Text = deviceHeader.DescribeKind();
                                 }));
 
@@ -435,15 +434,15 @@ namespace talleza
                             rateResetPending = true;
                             rateStartTime = DateTime.MinValue;
                             ushort settingAddress = currentRecord.GetSequence() == PackedRecord.KindTwo
-                                ? FlowSettings.JPDRHkgmQK
-                                : FlowSettings.pgcRTDFgEJ;
+                                ? FlowSettings.SequenceTwoAddress
+                                : FlowSettings.DefaultAddress;
                             ThreadSafeControls.SafeSleep(5);
-                            ushort[] settingWords = ModbusSerialService.ReadHoldingRegisters2(settingAddress, (ushort)FlowSettings.lM2RpQrRgG);
+                            ushort[] settingWords = ModbusSerialService.ReadHoldingRegisters(settingAddress, (ushort)FlowSettings.WordCount);
 
                             if (settingWords != null)
                             {
                                 flowSettings = new FlowSettings();
-                                if (!flowSettings.XvHRRHqr2n(settingWords))
+                                if (!flowSettings.LoadFromWords(settingWords))
                                     flowSettings = null;
                             }
                         }
@@ -490,8 +489,8 @@ namespace talleza
             int hours = timeDiff / 60 / 60;
             int minutes = timeDiff / 60 % 60;
             int seconds = timeDiff % 60;
-            return hours.ToString().PadLeft(2, '0') + KeyLookup.ENvH735Jl8(304)
-                + minutes.ToString().PadLeft(2, '0') + KeyLookup.ENvH735Jl8(304)
+            return hours.ToString().PadLeft(2, '0') + KeyLookup.Get(304)
+                + minutes.ToString().PadLeft(2, '0') + KeyLookup.Get(304)
                 + seconds.ToString().PadLeft(2, '0');
         }
 
@@ -564,19 +563,19 @@ namespace talleza
                 var cloneData = (PackedRecord)currentRecord?.Clone();
                 var cloneSettings = (FlowSettings)flowSettings?.Clone();
                 var pointCount = new List<long>();
-                var start = Convert.ToInt32(FmChart.ChartAreas[KeyLookup.ENvH735Jl8(310)].AxisX.Minimum);
-                var end = Convert.ToInt32(FmChart.ChartAreas[KeyLookup.ENvH735Jl8(310)].AxisX.Maximum);
-                for (var i = start; i < Math.Min(end, FmChart.Series[KeyLookup.ENvH735Jl8(310)].Points.Count); i++)
-                    pointCount.Add((long)FmChart.Series[KeyLookup.ENvH735Jl8(310)].Points[i].YValues[0]);
+                var start = Convert.ToInt32(FmChart.ChartAreas[KeyLookup.Get(310)].AxisX.Minimum);
+                var end = Convert.ToInt32(FmChart.ChartAreas[KeyLookup.Get(310)].AxisX.Maximum);
+                for (var i = start; i < Math.Min(end, FmChart.Series[KeyLookup.Get(310)].Points.Count); i++)
+                    pointCount.Add((long)FmChart.Series[KeyLookup.Get(310)].Points[i].YValues[0]);
 
                 if (cloneData != null && cloneData.GetIdentifier() == PackedRecord.NoLimit)
                 {
-                    ThreadSafeControls.SetControlText(textBoxValue, KeyLookup.ENvH735Jl8(322));
-                    ThreadSafeControls.SetControlText(labelStatusText, statusText + KeyLookup.ENvH735Jl8(342));
-                    ThreadSafeControls.SetControlText(textBoxAverage, KeyLookup.ENvH735Jl8(322));
-                    ThreadSafeControls.SetControlText(textBoxMin, KeyLookup.ENvH735Jl8(322));
-                    ThreadSafeControls.SetControlText(textBoxMax, KeyLookup.ENvH735Jl8(322));
-                    ThreadSafeControls.SetControlText(textBoxStdDev, KeyLookup.ENvH735Jl8(322));
+                    ThreadSafeControls.SetControlText(textBoxValue, KeyLookup.Get(322));
+                    ThreadSafeControls.SetControlText(labelStatusText, statusText + KeyLookup.Get(342));
+                    ThreadSafeControls.SetControlText(textBoxAverage, KeyLookup.Get(322));
+                    ThreadSafeControls.SetControlText(textBoxMin, KeyLookup.Get(322));
+                    ThreadSafeControls.SetControlText(textBoxMax, KeyLookup.Get(322));
+                    ThreadSafeControls.SetControlText(textBoxStdDev, KeyLookup.Get(322));
                 }
                 else if (pointCount.Count > 0)
                 {
@@ -584,7 +583,7 @@ namespace talleza
                         Math.Pow(10, PackedRecord.SizeTable[PackedRecord.GetLabelIndex(cloneInfo)][digitsIndex]));
 
                     ThreadSafeControls.SetControlText(textBoxValue, FormatValueWithUnit(pointCount.Last(), unitIndex, digitsIndex));
-                    ThreadSafeControls.SetControlText(labelStatusText, statusText + KeyLookup.ENvH735Jl8(342));
+                    ThreadSafeControls.SetControlText(labelStatusText, statusText + KeyLookup.Get(342));
                     ThreadSafeControls.SetControlText(textBoxAverage, FormatNumber(pointData.Average(),
                         PackedRecord.SizeTable[PackedRecord.GetLabelIndex(cloneInfo)][digitsIndex] + 2));
                     ThreadSafeControls.SetControlText(textBoxMin, FormatNumber(MathNet.Numerics.Statistics.Statistics.Minimum(pointData),
@@ -601,8 +600,8 @@ namespace talleza
 
                 if (!isFlowMode)
                 {
-                    ThreadSafeControls.SetControlText(textBoxFlowRate, KeyLookup.ENvH735Jl8(322));
-                    ThreadSafeControls.SetControlText(labelRateUnit, KeyLookup.ENvH735Jl8(368));
+                    ThreadSafeControls.SetControlText(textBoxFlowRate, KeyLookup.Get(322));
+                    ThreadSafeControls.SetControlText(labelRateUnit, KeyLookup.Get(368));
                 }
                 else if (!checkBoxHoldRate.Checked && !rateResetPending)
                 {
@@ -611,7 +610,7 @@ namespace talleza
 
                     //Compute
                     int exponent = cloneData.GetSequence() == PackedRecord.KindTwo ? 7 : 8;
-                    var doubleFlux = (double)cloneData.GetTimestamp() * (double)cloneSettings.EUdRBeeoZl() / cloneData.GetVersion() * Math.Pow(10, -exponent);
+                    var doubleFlux = (double)cloneData.GetTimestamp() * (double)cloneSettings.GetCoefficient() / cloneData.GetVersion() * Math.Pow(10, -exponent);
 
                     doubleFlux = radioPerHour.Checked ? doubleFlux : doubleFlux / 3600;
 
@@ -630,7 +629,7 @@ namespace talleza
                     ThreadSafeControls.SetControlText(textBoxFlowRate, valueString);
                     ThreadSafeControls.SetControlText(labelRateUnit, radioPerHour.Checked ? PackedRecord.HeadingNames[rankIndex] : PackedRecord.FooterNames[rankIndex]);
                     ThreadSafeControls.SetControlText(labelRateTime, DateTime.MinValue.Equals(rateStartTime)
-                        ? KeyLookup.ENvH735Jl8(348)
+                        ? KeyLookup.Get(348)
                         : FormatElapsedTime(rateStartTime));
                 }
             }
@@ -642,8 +641,8 @@ namespace talleza
 
         private string FormatNumber(double value, int digits)
         {
-            return value.ToString(KeyLookup.ENvH735Jl8(378) + KeyLookup.ENvH735Jl8(24).PadLeft(digits, '0')
-                                  + KeyLookup.ENvH735Jl8(388) + KeyLookup.ENvH735Jl8(24).PadLeft(digits, '0'));
+            return value.ToString(KeyLookup.Get(378) + KeyLookup.Get(24).PadLeft(digits, '0')
+                                  + KeyLookup.Get(388) + KeyLookup.Get(24).PadLeft(digits, '0'));
         }
 
         private string FormatValueWithUnit(long value, int unit, int digits)
@@ -661,13 +660,13 @@ namespace talleza
 
         private void InitSettings()
         {
-            this.Text = SoftInfo.softtitle + KeyLookup.ENvH735Jl8(402) + SoftInfo.vername + KeyLookup.ENvH735Jl8(428) + cardVersion;
+            this.Text = SoftInfo.softtitle + KeyLookup.Get(402) + SoftInfo.vername + KeyLookup.Get(428) + cardVersion;
             comboBoxBaud.Items.AddRange(DeviceSettings.ParameterNames);
             comboBoxParity.Items.AddRange(DeviceSettings.StatusNames);
             comboBoxBaud.SelectedItem = DeviceSettings.Baud.ToString();
             comboBoxParity.SelectedIndex = DeviceSettings.Parity;
             textBoxAddr.Text = DeviceSettings.Addr.ToString();
-            labelRecordTime.Text = KeyLookup.ENvH735Jl8(348);
+            labelRecordTime.Text = KeyLookup.Get(348);
             checkBoxAutoScale.Checked = true;
 
             formSingle = new FormSingle();
@@ -678,7 +677,7 @@ namespace talleza
             comboBoxPort.Items.Clear();
             string[] ports = ModbusSerialService.GetAvailablePorts();
             if (ports == null || ports.Length == 0)
-                comboBoxPort.Items.Add(KeyLookup.ENvH735Jl8(440));
+                comboBoxPort.Items.Add(KeyLookup.Get(440));
             else
                 comboBoxPort.Items.AddRange(ports);
             comboBoxPort.SelectedItem = DeviceSettings.Port;
@@ -693,26 +692,26 @@ namespace talleza
             FmChart.Legends.Clear();
             FmChart.Series.Clear();
 
-            FmChart.Series.Add(KeyLookup.ENvH735Jl8(310));
+            FmChart.Series.Add(KeyLookup.Get(310));
             //set point
-            FmChart.Series[KeyLookup.ENvH735Jl8(310)].ChartType = SeriesChartType.Line;
-            FmChart.Series[KeyLookup.ENvH735Jl8(310)].MarkerStyle = MarkerStyle.None;
-            FmChart.Series[KeyLookup.ENvH735Jl8(310)].BorderWidth = 1;
+            FmChart.Series[KeyLookup.Get(310)].ChartType = SeriesChartType.Line;
+            FmChart.Series[KeyLookup.Get(310)].MarkerStyle = MarkerStyle.None;
+            FmChart.Series[KeyLookup.Get(310)].BorderWidth = 1;
 
             FmChart.ChartAreas.Clear();
-            FmChart.ChartAreas.Add(KeyLookup.ENvH735Jl8(310));
+            FmChart.ChartAreas.Add(KeyLookup.Get(310));
 
             //set axis X
-            FmChart.ChartAreas[KeyLookup.ENvH735Jl8(310)].AxisX.LabelAutoFitStyle = LabelAutoFitStyles.DecreaseFont;
-            FmChart.ChartAreas[KeyLookup.ENvH735Jl8(310)].AxisX.MajorGrid.LineDashStyle = ChartDashStyle.Dash;
-            FmChart.ChartAreas[KeyLookup.ENvH735Jl8(310)].AxisX.MajorGrid.LineColor = Color.DarkGray;
-            FmChart.ChartAreas[KeyLookup.ENvH735Jl8(310)].AxisX.IsLabelAutoFit = true;
+            FmChart.ChartAreas[KeyLookup.Get(310)].AxisX.LabelAutoFitStyle = LabelAutoFitStyles.DecreaseFont;
+            FmChart.ChartAreas[KeyLookup.Get(310)].AxisX.MajorGrid.LineDashStyle = ChartDashStyle.Dash;
+            FmChart.ChartAreas[KeyLookup.Get(310)].AxisX.MajorGrid.LineColor = Color.DarkGray;
+            FmChart.ChartAreas[KeyLookup.Get(310)].AxisX.IsLabelAutoFit = true;
 
             //set axis Y
-            FmChart.ChartAreas[KeyLookup.ENvH735Jl8(310)].AxisY.LabelAutoFitStyle = LabelAutoFitStyles.DecreaseFont;
-            FmChart.ChartAreas[KeyLookup.ENvH735Jl8(310)].AxisY.MajorGrid.LineDashStyle = ChartDashStyle.Dash;
-            FmChart.ChartAreas[KeyLookup.ENvH735Jl8(310)].AxisY.MajorGrid.LineColor = Color.DarkGray;
-            FmChart.ChartAreas[KeyLookup.ENvH735Jl8(310)].AxisY.IsLabelAutoFit = true;
+            FmChart.ChartAreas[KeyLookup.Get(310)].AxisY.LabelAutoFitStyle = LabelAutoFitStyles.DecreaseFont;
+            FmChart.ChartAreas[KeyLookup.Get(310)].AxisY.MajorGrid.LineDashStyle = ChartDashStyle.Dash;
+            FmChart.ChartAreas[KeyLookup.Get(310)].AxisY.MajorGrid.LineColor = Color.DarkGray;
+            FmChart.ChartAreas[KeyLookup.Get(310)].AxisY.IsLabelAutoFit = true;
 
             //axis X init
             axisXBase = 0;
@@ -735,16 +734,16 @@ namespace talleza
                 {
                     chart.Invoke(new Action<long>(y =>
                     {
-                        chart.Series[KeyLookup.ENvH735Jl8(310)].Points.AddY(y);
-                        while (chart.Series[KeyLookup.ENvH735Jl8(310)].Points.Count >= TimeToPointIndex(axisXStep * 10))
-                            chart.Series[KeyLookup.ENvH735Jl8(310)].Points.RemoveAt(0);
+                        chart.Series[KeyLookup.Get(310)].Points.AddY(y);
+                        while (chart.Series[KeyLookup.Get(310)].Points.Count >= TimeToPointIndex(axisXStep * 10))
+                            chart.Series[KeyLookup.Get(310)].Points.RemoveAt(0);
                     }), point);
                 }
                 else
                 {
-                    chart.Series[KeyLookup.ENvH735Jl8(310)].Points.AddY(point);
-                    while (chart.Series[KeyLookup.ENvH735Jl8(310)].Points.Count >= TimeToPointIndex(axisXStep * 10))
-                        chart.Series[KeyLookup.ENvH735Jl8(310)].Points.RemoveAt(0);
+                    chart.Series[KeyLookup.Get(310)].Points.AddY(point);
+                    while (chart.Series[KeyLookup.Get(310)].Points.Count >= TimeToPointIndex(axisXStep * 10))
+                        chart.Series[KeyLookup.Get(310)].Points.RemoveAt(0);
                 }
             }
             catch (Exception exception)
@@ -762,17 +761,17 @@ namespace talleza
                     chart.Invoke(new Action<List<long>>(y =>
                     {
                         foreach (var x in y)
-                            chart.Series[KeyLookup.ENvH735Jl8(310)].Points.AddY(x);
-                        while (chart.Series[KeyLookup.ENvH735Jl8(310)].Points.Count >= TimeToPointIndex(axisXStep * 10))
-                            chart.Series[KeyLookup.ENvH735Jl8(310)].Points.RemoveAt(0);
+                            chart.Series[KeyLookup.Get(310)].Points.AddY(x);
+                        while (chart.Series[KeyLookup.Get(310)].Points.Count >= TimeToPointIndex(axisXStep * 10))
+                            chart.Series[KeyLookup.Get(310)].Points.RemoveAt(0);
                     }), points);
                 }
                 else
                 {
                     foreach (var x in points)
-                        chart.Series[KeyLookup.ENvH735Jl8(310)].Points.AddY(x);
-                    while (chart.Series[KeyLookup.ENvH735Jl8(310)].Points.Count >= TimeToPointIndex(axisXStep * 10))
-                        chart.Series[KeyLookup.ENvH735Jl8(310)].Points.RemoveAt(0);
+                        chart.Series[KeyLookup.Get(310)].Points.AddY(x);
+                    while (chart.Series[KeyLookup.Get(310)].Points.Count >= TimeToPointIndex(axisXStep * 10))
+                        chart.Series[KeyLookup.Get(310)].Points.RemoveAt(0);
                 }
             }
             catch (Exception exception)
@@ -787,9 +786,9 @@ namespace talleza
             try
             {
                 if (chart.InvokeRequired)
-                    chart.Invoke(new Action(() => { value = chart.Series[KeyLookup.ENvH735Jl8(310)].Points.Count; }));
+                    chart.Invoke(new Action(() => { value = chart.Series[KeyLookup.Get(310)].Points.Count; }));
                 else
-                    value = chart.Series[KeyLookup.ENvH735Jl8(310)].Points.Count;
+                    value = chart.Series[KeyLookup.Get(310)].Points.Count;
             }
             catch (Exception)
             {
@@ -805,10 +804,10 @@ namespace talleza
                 if (chart.InvokeRequired)
                     chart.Invoke(new Action(() =>
                     {
-                        chart.Series[KeyLookup.ENvH735Jl8(310)].Points.Clear();
+                        chart.Series[KeyLookup.Get(310)].Points.Clear();
                     }));
                 else
-                    chart.Series[KeyLookup.ENvH735Jl8(310)].Points.Clear();
+                    chart.Series[KeyLookup.Get(310)].Points.Clear();
             }
             catch (Exception exception)
             {
@@ -823,17 +822,17 @@ namespace talleza
                 if (chart.InvokeRequired)
                     chart.Invoke(new Action<long, long>((a, b) =>
                     {
-                        chart.ChartAreas[KeyLookup.ENvH735Jl8(310)].AxisY.Minimum = a;
-                        chart.ChartAreas[KeyLookup.ENvH735Jl8(310)].AxisY.Maximum = b;
-                        chart.ChartAreas[KeyLookup.ENvH735Jl8(310)].AxisY.Interval = (b - a) / 8d;
-                        chart.ChartAreas[KeyLookup.ENvH735Jl8(310)].AxisY.LabelStyle.Format = KeyLookup.ENvH735Jl8(452);
+                        chart.ChartAreas[KeyLookup.Get(310)].AxisY.Minimum = a;
+                        chart.ChartAreas[KeyLookup.Get(310)].AxisY.Maximum = b;
+                        chart.ChartAreas[KeyLookup.Get(310)].AxisY.Interval = (b - a) / 8d;
+                        chart.ChartAreas[KeyLookup.Get(310)].AxisY.LabelStyle.Format = KeyLookup.Get(452);
                     }), min, max);
                 else
                 {
-                    chart.ChartAreas[KeyLookup.ENvH735Jl8(310)].AxisY.Minimum = min;
-                    chart.ChartAreas[KeyLookup.ENvH735Jl8(310)].AxisY.Maximum = max;
-                    chart.ChartAreas[KeyLookup.ENvH735Jl8(310)].AxisY.Interval = (max - min) / 8d;
-                    chart.ChartAreas[KeyLookup.ENvH735Jl8(310)].AxisY.LabelStyle.Format = KeyLookup.ENvH735Jl8(452);
+                    chart.ChartAreas[KeyLookup.Get(310)].AxisY.Minimum = min;
+                    chart.ChartAreas[KeyLookup.Get(310)].AxisY.Maximum = max;
+                    chart.ChartAreas[KeyLookup.Get(310)].AxisY.Interval = (max - min) / 8d;
+                    chart.ChartAreas[KeyLookup.Get(310)].AxisY.LabelStyle.Format = KeyLookup.Get(452);
                 }
             }
             catch (Exception exception)
@@ -851,19 +850,19 @@ namespace talleza
                     {
                         if (!isPaused)
                             ClearChartPoint(chart);
-                        chart.ChartAreas[KeyLookup.ENvH735Jl8(310)].AxisX.Minimum = a;
-                        chart.ChartAreas[KeyLookup.ENvH735Jl8(310)].AxisX.Maximum = b;
-                        chart.ChartAreas[KeyLookup.ENvH735Jl8(310)].AxisX.Interval = (b - a) / 10d;
-                        chart.ChartAreas[KeyLookup.ENvH735Jl8(310)].AxisX.LabelStyle.Format = KeyLookup.ENvH735Jl8(452);
+                        chart.ChartAreas[KeyLookup.Get(310)].AxisX.Minimum = a;
+                        chart.ChartAreas[KeyLookup.Get(310)].AxisX.Maximum = b;
+                        chart.ChartAreas[KeyLookup.Get(310)].AxisX.Interval = (b - a) / 10d;
+                        chart.ChartAreas[KeyLookup.Get(310)].AxisX.LabelStyle.Format = KeyLookup.Get(452);
                     }), min, max);
                 else
                 {
                     if (!isPaused)
                         ClearChartPoint(chart);
-                    chart.ChartAreas[KeyLookup.ENvH735Jl8(310)].AxisX.Minimum = min;
-                    chart.ChartAreas[KeyLookup.ENvH735Jl8(310)].AxisX.Maximum = max;
-                    chart.ChartAreas[KeyLookup.ENvH735Jl8(310)].AxisX.Interval = (max - min) / 10d;
-                    chart.ChartAreas[KeyLookup.ENvH735Jl8(310)].AxisX.LabelStyle.Format = KeyLookup.ENvH735Jl8(452);
+                    chart.ChartAreas[KeyLookup.Get(310)].AxisX.Minimum = min;
+                    chart.ChartAreas[KeyLookup.Get(310)].AxisX.Maximum = max;
+                    chart.ChartAreas[KeyLookup.Get(310)].AxisX.Interval = (max - min) / 10d;
+                    chart.ChartAreas[KeyLookup.Get(310)].AxisX.LabelStyle.Format = KeyLookup.Get(452);
                 }
             }
             catch (Exception exception)
@@ -879,10 +878,10 @@ namespace talleza
                 if (chart.InvokeRequired)
                     chart.Invoke(new Action<CustomLabel>(a =>
                     {
-                        chart.ChartAreas[KeyLookup.ENvH735Jl8(310)].AxisX.CustomLabels.Add(a);
+                        chart.ChartAreas[KeyLookup.Get(310)].AxisX.CustomLabels.Add(a);
                     }), label);
                 else
-                    chart.ChartAreas[KeyLookup.ENvH735Jl8(310)].AxisX.CustomLabels.Add(label);
+                    chart.ChartAreas[KeyLookup.Get(310)].AxisX.CustomLabels.Add(label);
             }
             catch (Exception exception)
             {
@@ -895,9 +894,9 @@ namespace talleza
             try
             {
                 if (chart.InvokeRequired)
-                    chart.Invoke(new Action(() => { chart.ChartAreas[KeyLookup.ENvH735Jl8(310)].AxisX.CustomLabels.Clear(); }));
+                    chart.Invoke(new Action(() => { chart.ChartAreas[KeyLookup.Get(310)].AxisX.CustomLabels.Clear(); }));
                 else
-                    chart.ChartAreas[KeyLookup.ENvH735Jl8(310)].AxisX.CustomLabels.Clear();
+                    chart.ChartAreas[KeyLookup.Get(310)].AxisX.CustomLabels.Clear();
             }
             catch (Exception exception)
             {
@@ -912,10 +911,10 @@ namespace talleza
                 if (chart.InvokeRequired)
                     chart.Invoke(new Action<CustomLabel>(a =>
                     {
-                        chart.ChartAreas[KeyLookup.ENvH735Jl8(310)].AxisY.CustomLabels.Add(a);
+                        chart.ChartAreas[KeyLookup.Get(310)].AxisY.CustomLabels.Add(a);
                     }), label);
                 else
-                    chart.ChartAreas[KeyLookup.ENvH735Jl8(310)].AxisY.CustomLabels.Add(label);
+                    chart.ChartAreas[KeyLookup.Get(310)].AxisY.CustomLabels.Add(label);
             }
             catch (Exception exception)
             {
@@ -928,9 +927,9 @@ namespace talleza
             try
             {
                 if (chart.InvokeRequired)
-                    chart.Invoke(new Action(() => { chart.ChartAreas[KeyLookup.ENvH735Jl8(310)].AxisY.CustomLabels.Clear(); }));
+                    chart.Invoke(new Action(() => { chart.ChartAreas[KeyLookup.Get(310)].AxisY.CustomLabels.Clear(); }));
                 else
-                    chart.ChartAreas[KeyLookup.ENvH735Jl8(310)].AxisY.CustomLabels.Clear();
+                    chart.ChartAreas[KeyLookup.Get(310)].AxisY.CustomLabels.Clear();
             }
             catch (Exception exception)
             {
@@ -1074,22 +1073,22 @@ namespace talleza
             {
                 ThreadSafeControls.SetForeColor(labelConnectionStatus, Color.Gray);
                 ModbusSerialService.ClosePort();
-                buttonConnect.Text = KeyLookup.ENvH735Jl8(458);
-                LogEvent(KeyLookup.ENvH735Jl8(466));
+                buttonConnect.Text = KeyLookup.Get(458);
+                LogEvent(KeyLookup.Get(466));
                 return;
             }
 
             BaseSetting();
             if (ModbusSerialService.OpenPort())
             {
-                buttonConnect.Text = KeyLookup.ENvH735Jl8(480);
-                LogEvent(KeyLookup.ENvH735Jl8(488));
+                buttonConnect.Text = KeyLookup.Get(480);
+                LogEvent(KeyLookup.Get(488));
             }
             else
             {
                 ThreadSafeControls.SetForeColor(labelConnectionStatus, Color.Gray);
-                LogEvent(KeyLookup.ENvH735Jl8(502));
-                buttonConnect.Text = KeyLookup.ENvH735Jl8(458);
+                LogEvent(KeyLookup.Get(502));
+                buttonConnect.Text = KeyLookup.Get(458);
             }
 
             sampleArray.Clear();
@@ -1109,7 +1108,7 @@ namespace talleza
             catch
             {
                 DeviceSettings.Addr = 1;
-                textBoxAddr.Text = KeyLookup.ENvH735Jl8(518);
+                textBoxAddr.Text = KeyLookup.Get(518);
             }
         }
 
@@ -1119,10 +1118,10 @@ namespace talleza
             lastLogTick = Environment.TickCount;
 
             //colorCheck
-            if (log.Contains(KeyLookup.ENvH735Jl8(524)) || log.Contains(KeyLookup.ENvH735Jl8(532)) || log.Contains(KeyLookup.ENvH735Jl8(540)))
+            if (log.Contains(KeyLookup.Get(524)) || log.Contains(KeyLookup.Get(532)) || log.Contains(KeyLookup.Get(540)))
                 ThreadSafeControls.SetForeColor(labelTipsLog, Color.Green);
-            else if (log.Contains(KeyLookup.ENvH735Jl8(546)) || log.Contains(KeyLookup.ENvH735Jl8(554)) ||
-                     log.Contains(KeyLookup.ENvH735Jl8(562)) || log.Contains(KeyLookup.ENvH735Jl8(570)) || log.Contains(KeyLookup.ENvH735Jl8(576)))
+            else if (log.Contains(KeyLookup.Get(546)) || log.Contains(KeyLookup.Get(554)) ||
+                     log.Contains(KeyLookup.Get(562)) || log.Contains(KeyLookup.Get(570)) || log.Contains(KeyLookup.Get(576)))
                 ThreadSafeControls.SetForeColor(labelTipsLog, Color.Red);
             else
                 ThreadSafeControls.SetForeColor(labelTipsLog, Color.Blue);
@@ -1144,12 +1143,12 @@ namespace talleza
                 if (formSample.ShowDialog() == DialogResult.OK)
                 {
                     SaveFileDialog saveFile = new SaveFileDialog();
-                    saveFile.DefaultExt = KeyLookup.ENvH735Jl8(584);
+                    saveFile.DefaultExt = KeyLookup.Get(584);
                     saveFile.AddExtension = true;
-                    saveFile.FileName = KeyLookup.ENvH735Jl8(596) + DateTime.Now.ToString(KeyLookup.ENvH735Jl8(612));
+                    saveFile.FileName = KeyLookup.Get(596) + DateTime.Now.ToString(KeyLookup.Get(612));
                     if (saveFile.ShowDialog() == DialogResult.OK)
                     {
-                        ThreadSafeControls.SetControlText(buttonRecord, KeyLookup.ENvH735Jl8(644));
+                        ThreadSafeControls.SetControlText(buttonRecord, KeyLookup.Get(644));
                         int sampleSecond = DeviceSettings.SampleHour * 60 * 60 + DeviceSettings.SampleMinute * 60 +
                                            DeviceSettings.SampleSecond;
                         recordFilePath = saveFile.FileName;
@@ -1166,7 +1165,7 @@ namespace talleza
                         recorder.SetCustomEncoding(DeviceSettings.IsGbk);
                         recorder.Open(deviceHeader, deviceCode, configVersion);
 
-                        labelRecordTime.Text = KeyLookup.ENvH735Jl8(348);
+                        labelRecordTime.Text = KeyLookup.Get(348);
                         ClearChartPoint(FmChart);
                         sampleArray.Clear();
                         sampleGroupFront = 0;
@@ -1185,8 +1184,8 @@ namespace talleza
             recorder.WriteSummary();
             isRecording = false;
             isDecimated = false;
-            ThreadSafeControls.ShowMessage(this, KeyLookup.ENvH735Jl8(656));
-            ThreadSafeControls.SetControlText(buttonRecord, KeyLookup.ENvH735Jl8(668));
+            ThreadSafeControls.ShowMessage(this, KeyLookup.Get(656));
+            ThreadSafeControls.SetControlText(buttonRecord, KeyLookup.Get(668));
         }
 
         private void FmChart_Customize(object sender, EventArgs e)
@@ -1202,10 +1201,10 @@ namespace talleza
         {
             try
             {
-                if (FmChart.Series[KeyLookup.ENvH735Jl8(310)].Points.Count > 0)
+                if (FmChart.Series[KeyLookup.Get(310)].Points.Count > 0)
                 {
-                    long max = Convert.ToInt64(FmChart.Series[KeyLookup.ENvH735Jl8(310)].Points.FindMaxByValue().YValues[0]);
-                    long min = Convert.ToInt64(FmChart.Series[KeyLookup.ENvH735Jl8(310)].Points.FindMinByValue().YValues[0]);
+                    long max = Convert.ToInt64(FmChart.Series[KeyLookup.Get(310)].Points.FindMaxByValue().YValues[0]);
+                    long min = Convert.ToInt64(FmChart.Series[KeyLookup.Get(310)].Points.FindMinByValue().YValues[0]);
                     long len = Convert.ToInt64((max - min) / 0.75 / 8);
                     var valueLength = Math.Abs(len).ToString().Length - 1;
                     var whole = (int)(len / Math.Pow(10, valueLength));
@@ -1263,12 +1262,12 @@ namespace talleza
                 long factor = axisXBase + axisXStep * i;
 
                 label.Text = Math.Abs(axisXStep) >= 36000000
-                    ? (factor / 60 / 60 / 1000).ToString() + KeyLookup.ENvH735Jl8(700)
+                    ? (factor / 60 / 60 / 1000).ToString() + KeyLookup.Get(700)
                     : Math.Abs(axisXStep) >= 600000
-                        ? (factor / 60 / 1000).ToString() + KeyLookup.ENvH735Jl8(694)
+                        ? (factor / 60 / 1000).ToString() + KeyLookup.Get(694)
                         : Math.Abs(axisXStep) >= 1000
-                            ? (factor / 1000).ToString() + KeyLookup.ENvH735Jl8(688)
-                            : factor.ToString() + KeyLookup.ENvH735Jl8(680);
+                            ? (factor / 1000).ToString() + KeyLookup.Get(688)
+                            : factor.ToString() + KeyLookup.Get(680);
 
                 label.FromPosition = TimeToPointIndex(factor) - axisXStep / 10d;
                 label.ToPosition = TimeToPointIndex(factor) + axisXStep / 10d;
@@ -1330,12 +1329,12 @@ namespace talleza
 
         private void ComboBoxChartType_SelectedIndexChanged(object sender, EventArgs e)
         {
-            FmChart.Series[KeyLookup.ENvH735Jl8(310)].ChartType = comboBoxChartType.SelectedIndex == 1 ? SeriesChartType.Spline : SeriesChartType.Line;
+            FmChart.Series[KeyLookup.Get(310)].ChartType = comboBoxChartType.SelectedIndex == 1 ? SeriesChartType.Spline : SeriesChartType.Line;
         }
 
         private void CheckBoxMarker_CheckedChanged(object sender, EventArgs e)
         {
-            FmChart.Series[KeyLookup.ENvH735Jl8(310)].MarkerStyle = checkBoxMarker.Checked ? MarkerStyle.Star4 : MarkerStyle.None;
+            FmChart.Series[KeyLookup.Get(310)].MarkerStyle = checkBoxMarker.Checked ? MarkerStyle.Star4 : MarkerStyle.None;
         }
 
         private void ButtonRegister_Click(object sender, EventArgs e)
@@ -1346,7 +1345,7 @@ namespace talleza
                 return;
             }
 
-            MessageBox.Show(KeyLookup.ENvH735Jl8(706));
+            MessageBox.Show(KeyLookup.Get(706));
         }
 
         private void UploadRegistration()
@@ -1364,26 +1363,26 @@ namespace talleza
                     registrationCodeB = words[6] << 16 | words[7];
                     registrationDate = DateTime.ParseExact(
                             ((words[8] << 16) + words[9]).ToString().PadLeft(8, '0') + ((words[10] << 16) + words[11]).ToString().PadLeft(6, '0'),
-                            KeyLookup.ENvH735Jl8(612), CultureInfo.InvariantCulture)
-                        .ToString(KeyLookup.ENvH735Jl8(722));
+                            KeyLookup.Get(612), CultureInfo.InvariantCulture)
+                        .ToString(KeyLookup.Get(722));
 
                     string installationId = ThreadSafeControls.GetInstallationId();
                     JObject request = new JObject();
-                    request.Add(KeyLookup.ENvH735Jl8(764), installationId);
+                    request.Add(KeyLookup.Get(764), installationId);
                     JObject device = new JObject();
-                    device.Add(KeyLookup.ENvH735Jl8(776), registrationSerial);
-                    device.Add(KeyLookup.ENvH735Jl8(786), registrationCodeA);
-                    device.Add(KeyLookup.ENvH735Jl8(802), registrationCodeB);
-                    device.Add(KeyLookup.ENvH735Jl8(812), registrationDate);
-                    request.Add(KeyLookup.ENvH735Jl8(830), device);
-                    int checksum = Base64Codec.ComputeChecksum(installationId) + Base64Codec.N9G7oIncw(device);
-                    request.Add(KeyLookup.ENvH735Jl8(842), checksum);
-                    new PayloadUploader(GetUploadBaseUrl() + KeyLookup.ENvH735Jl8(852), request, this).Post();
+                    device.Add(KeyLookup.Get(776), registrationSerial);
+                    device.Add(KeyLookup.Get(786), registrationCodeA);
+                    device.Add(KeyLookup.Get(802), registrationCodeB);
+                    device.Add(KeyLookup.Get(812), registrationDate);
+                    request.Add(KeyLookup.Get(830), device);
+                    int checksum = Base64Codec.ComputeChecksum(installationId) + Base64Codec.ComputeChecksum(device);
+                    request.Add(KeyLookup.Get(842), checksum);
+                    new PayloadUploader(GetUploadBaseUrl() + KeyLookup.Get(852), request, this).Post();
                 }
             }
             catch
             {
-                ThreadSafeControls.ShowMessage(this, KeyLookup.ENvH735Jl8(884));
+                ThreadSafeControls.ShowMessage(this, KeyLookup.Get(884));
             }
 
             isPaused = wasPaused;
@@ -1408,7 +1407,7 @@ namespace talleza
             }
 
             if (manual)
-                MessageBox.Show(KeyLookup.ENvH735Jl8(900));
+                MessageBox.Show(KeyLookup.Get(900));
         }
 
         private bool IsServerReachable()
@@ -1432,21 +1431,21 @@ namespace talleza
             try
             {
                 JObject info = new JObject();
-                info.Add(KeyLookup.ENvH735Jl8(764), ThreadSafeControls.GetInstallationId());
-                info.Add(KeyLookup.ENvH735Jl8(946), SoftInfo.softid);
-                info.Add(KeyLookup.ENvH735Jl8(962), SoftInfo.softname);
-                info.Add(KeyLookup.ENvH735Jl8(982), SoftInfo.processname);
-                info.Add(KeyLookup.ENvH735Jl8(1008), SoftInfo.vercode);
-                info.Add(KeyLookup.ENvH735Jl8(1026), SoftInfo.vername);
-                info.Add(KeyLookup.ENvH735Jl8(1044), SoftInfo.hardcode);
-                info.Add(KeyLookup.ENvH735Jl8(1064), SoftInfo.hardname);
-                info.Add(KeyLookup.ENvH735Jl8(1084), SoftInfo.modifyid);
-                info.Add(KeyLookup.ENvH735Jl8(1104), SoftInfo.modifynote);
-                info.Add(KeyLookup.ENvH735Jl8(1128), SoftInfo.softenv);
-                info.Add(KeyLookup.ENvH735Jl8(1146), manual);
-                info.Add(KeyLookup.ENvH735Jl8(1166), SoftInfo.GetClosePro());
-                info.Add(KeyLookup.ENvH735Jl8(1186), Application.ExecutablePath);
-                Process updater = Process.Start(Application.StartupPath + KeyLookup.ENvH735Jl8(1204),
+                info.Add(KeyLookup.Get(764), ThreadSafeControls.GetInstallationId());
+                info.Add(KeyLookup.Get(946), SoftInfo.softid);
+                info.Add(KeyLookup.Get(962), SoftInfo.softname);
+                info.Add(KeyLookup.Get(982), SoftInfo.processname);
+                info.Add(KeyLookup.Get(1008), SoftInfo.vercode);
+                info.Add(KeyLookup.Get(1026), SoftInfo.vername);
+                info.Add(KeyLookup.Get(1044), SoftInfo.hardcode);
+                info.Add(KeyLookup.Get(1064), SoftInfo.hardname);
+                info.Add(KeyLookup.Get(1084), SoftInfo.modifyid);
+                info.Add(KeyLookup.Get(1104), SoftInfo.modifynote);
+                info.Add(KeyLookup.Get(1128), SoftInfo.softenv);
+                info.Add(KeyLookup.Get(1146), manual);
+                info.Add(KeyLookup.Get(1166), SoftInfo.GetClosePro());
+                info.Add(KeyLookup.Get(1186), Application.ExecutablePath);
+                Process updater = Process.Start(Application.StartupPath + KeyLookup.Get(1204),
                     UrlBase64Codec.EncodeUrlBase64(info.ToString(Newtonsoft.Json.Formatting.None)));
                 if (updater != null)
                 {
@@ -1463,12 +1462,12 @@ namespace talleza
 
         private void ApplyPendingUpdate()
         {
-            if (File.Exists(KeyLookup.ENvH735Jl8(1238)))
+            if (File.Exists(KeyLookup.Get(1238)))
             {
                 try
                 {
-                    File.Copy(KeyLookup.ENvH735Jl8(1238), KeyLookup.ENvH735Jl8(1270), true);
-                    File.Delete(KeyLookup.ENvH735Jl8(1238));
+                    File.Copy(KeyLookup.Get(1238), KeyLookup.Get(1270), true);
+                    File.Delete(KeyLookup.Get(1238));
                 }
                 catch
                 {
@@ -1480,11 +1479,11 @@ namespace talleza
         {
             try
             {
-                ThreadSafeControls.ShowMessage(this, KeyLookup.ENvH735Jl8(1302) + registrationDate);
+                ThreadSafeControls.ShowMessage(this, KeyLookup.Get(1302) + registrationDate);
             }
             catch (Exception exception)
             {
-                ThreadSafeControls.ShowMessage(this, KeyLookup.ENvH735Jl8(1338));
+                ThreadSafeControls.ShowMessage(this, KeyLookup.Get(1338));
                 Console.WriteLine(exception.StackTrace);
             }
         }
@@ -1493,7 +1492,7 @@ namespace talleza
         {
             if (code == 338)
             {
-                ThreadSafeControls.ShowMessage(this, KeyLookup.ENvH735Jl8(1358));
+                ThreadSafeControls.ShowMessage(this, KeyLookup.Get(1358));
                 return;
             }
 
@@ -1520,7 +1519,7 @@ namespace talleza
                 return;
             }
 
-            MessageBox.Show(KeyLookup.ENvH735Jl8(706));
+            MessageBox.Show(KeyLookup.Get(706));
         }
 
         private void SendResetCommand()
@@ -1534,7 +1533,7 @@ namespace talleza
             }
             catch
             {
-                ThreadSafeControls.ShowMessage(this, KeyLookup.ENvH735Jl8(1374));
+                ThreadSafeControls.ShowMessage(this, KeyLookup.Get(1374));
             }
 
             isPaused = wasPaused;
@@ -1544,11 +1543,11 @@ namespace talleza
         {
             if (ModbusSerialService.IsPortOpen())
             {
-                FormInput formInput = new FormInput(KeyLookup.ENvH735Jl8(216), KeyLookup.ENvH735Jl8(1386), "");
+                FormInput formInput = new FormInput(KeyLookup.Get(216), KeyLookup.Get(1386), "");
                 if (formInput.ShowDialog() == DialogResult.OK)
                 {
                     string code = formInput.value;
-                    byte[] codeBytes = System.Text.Encoding.GetEncoding(KeyLookup.ENvH735Jl8(1428)).GetBytes(code);
+                    byte[] codeBytes = System.Text.Encoding.GetEncoding(KeyLookup.Get(1428)).GetBytes(code);
                     byte[] buffer = new byte[3];
                     if (codeBytes.Length <= 3)
                     {
@@ -1562,107 +1561,107 @@ namespace talleza
                         {
                             ModbusSerialService.WriteHoldingRegisters(17, words);
                             deviceHeader = null;
-                            MessageBox.Show(KeyLookup.ENvH735Jl8(1438));
+                            MessageBox.Show(KeyLookup.Get(1438));
                         }
                         catch
                         {
-                            MessageBox.Show(KeyLookup.ENvH735Jl8(1460));
+                            MessageBox.Show(KeyLookup.Get(1460));
                         }
                     }
                     else
                     {
-                        MessageBox.Show(KeyLookup.ENvH735Jl8(1482));
+                        MessageBox.Show(KeyLookup.Get(1482));
                     }
                 }
             }
             else
             {
-                MessageBox.Show(KeyLookup.ENvH735Jl8(706));
+                MessageBox.Show(KeyLookup.Get(706));
             }
         }
 
         private string GetErrorMessage(int code)
         {
-            string message = KeyLookup.ENvH735Jl8(1500) + code.ToString();
+            string message = KeyLookup.Get(1500) + code.ToString();
             switch (code)
             {
                 case 210:
-                    message = KeyLookup.ENvH735Jl8(1512);
+                    message = KeyLookup.Get(1512);
                     break;
                 case 211:
-                    message = KeyLookup.ENvH735Jl8(1526);
+                    message = KeyLookup.Get(1526);
                     break;
                 case 212:
-                    message = KeyLookup.ENvH735Jl8(1542);
+                    message = KeyLookup.Get(1542);
                     break;
                 case 213:
-                    message = KeyLookup.ENvH735Jl8(1558);
+                    message = KeyLookup.Get(1558);
                     break;
                 case 220:
-                    message = KeyLookup.ENvH735Jl8(1574);
+                    message = KeyLookup.Get(1574);
                     break;
                 case 221:
-                    message = KeyLookup.ENvH735Jl8(1590);
+                    message = KeyLookup.Get(1590);
                     break;
                 case 222:
-                    message = KeyLookup.ENvH735Jl8(1606);
+                    message = KeyLookup.Get(1606);
                     break;
                 case 310:
-                    message = KeyLookup.ENvH735Jl8(1622);
+                    message = KeyLookup.Get(1622);
                     break;
                 case 311:
-                    message = KeyLookup.ENvH735Jl8(1634);
+                    message = KeyLookup.Get(1634);
                     break;
                 case 312:
-                    message = KeyLookup.ENvH735Jl8(1652);
+                    message = KeyLookup.Get(1652);
                     break;
                 case 313:
-                    message = KeyLookup.ENvH735Jl8(1666);
+                    message = KeyLookup.Get(1666);
                     break;
                 case 314:
-                    message = KeyLookup.ENvH735Jl8(1688);
+                    message = KeyLookup.Get(1688);
                     break;
                 case 315:
-                    message = KeyLookup.ENvH735Jl8(1700);
+                    message = KeyLookup.Get(1700);
                     break;
                 case 316:
-                    message = KeyLookup.ENvH735Jl8(1716);
+                    message = KeyLookup.Get(1716);
                     break;
                 case 317:
-                    message = KeyLookup.ENvH735Jl8(1728);
+                    message = KeyLookup.Get(1728);
                     break;
                 case 318:
-                    message = KeyLookup.ENvH735Jl8(1742);
+                    message = KeyLookup.Get(1742);
                     break;
                 case 319:
-                    message = KeyLookup.ENvH735Jl8(1760);
+                    message = KeyLookup.Get(1760);
                     break;
                 case 320:
-                    message = KeyLookup.ENvH735Jl8(1774);
+                    message = KeyLookup.Get(1774);
                     break;
                 case 321:
-                    message = KeyLookup.ENvH735Jl8(1790);
+                    message = KeyLookup.Get(1790);
                     break;
                 case 322:
-                    message = KeyLookup.ENvH735Jl8(1804);
+                    message = KeyLookup.Get(1804);
                     break;
                 case 333:
-                    message = KeyLookup.ENvH735Jl8(1820);
+                    message = KeyLookup.Get(1820);
                     break;
                 case 334:
-                    message = KeyLookup.ENvH735Jl8(1836);
+                    message = KeyLookup.Get(1836);
                     break;
                 case 335:
-                    message = KeyLookup.ENvH735Jl8(1856);
+                    message = KeyLookup.Get(1856);
                     break;
                 case 336:
-                    message = KeyLookup.ENvH735Jl8(1878);
+                    message = KeyLookup.Get(1878);
                     break;
                 case 337:
-                    message = KeyLookup.ENvH735Jl8(1900);
+                    message = KeyLookup.Get(1900);
                     break;
                 case 338:
-                    message = KeyLookup.ENvH735Jl8(1358);
+                    message = KeyLookup.Get(1358);
                     break;
             }
 
@@ -1820,90 +1819,90 @@ namespace talleza
             //
             FmChart.BackSecondaryColor = Color.White;
             FmChart.Location = new Point(12, 33);
-            FmChart.Name = KeyLookup.ENvH735Jl8(1916);
+            FmChart.Name = KeyLookup.Get(1916);
             FmChart.Palette = ChartColorPalette.Bright;
             FmChart.Size = new Size(800, 600);
             FmChart.TabIndex = 0;
-            FmChart.Text = KeyLookup.ENvH735Jl8(1916);
+            FmChart.Text = KeyLookup.Get(1916);
             FmChart.Customize += FmChart_Customize;
             //
             // buttonYZoomIn
             //
             buttonYZoomIn.Location = new Point(59, 639);
-            buttonYZoomIn.Name = KeyLookup.ENvH735Jl8(1930);
+            buttonYZoomIn.Name = KeyLookup.Get(1930);
             buttonYZoomIn.Size = new Size(40, 30);
             buttonYZoomIn.TabIndex = 1;
-            buttonYZoomIn.Text = KeyLookup.ENvH735Jl8(1956);
+            buttonYZoomIn.Text = KeyLookup.Get(1956);
             buttonYZoomIn.UseVisualStyleBackColor = true;
             buttonYZoomIn.Click += ButtonYZoomIn_Click;
             //
             // buttonYZoomOut
             //
             buttonYZoomOut.Location = new Point(59, 675);
-            buttonYZoomOut.Name = KeyLookup.ENvH735Jl8(1964);
+            buttonYZoomOut.Name = KeyLookup.Get(1964);
             buttonYZoomOut.Size = new Size(40, 30);
             buttonYZoomOut.TabIndex = 2;
-            buttonYZoomOut.Text = KeyLookup.ENvH735Jl8(1992);
+            buttonYZoomOut.Text = KeyLookup.Get(1992);
             buttonYZoomOut.UseVisualStyleBackColor = true;
             buttonYZoomOut.Click += ButtonYZoomOut_Click;
             //
             // buttonYDown
             //
             buttonYDown.Location = new Point(222, 639);
-            buttonYDown.Name = KeyLookup.ENvH735Jl8(2000);
+            buttonYDown.Name = KeyLookup.Get(2000);
             buttonYDown.Size = new Size(40, 30);
             buttonYDown.TabIndex = 3;
-            buttonYDown.Text = KeyLookup.ENvH735Jl8(2030);
+            buttonYDown.Text = KeyLookup.Get(2030);
             buttonYDown.UseVisualStyleBackColor = true;
             buttonYDown.Click += ButtonYDown_Click;
             //
             // buttonYUp
             //
             buttonYUp.Location = new Point(222, 675);
-            buttonYUp.Name = KeyLookup.ENvH735Jl8(2036);
+            buttonYUp.Name = KeyLookup.Get(2036);
             buttonYUp.Size = new Size(40, 30);
             buttonYUp.TabIndex = 4;
-            buttonYUp.Text = KeyLookup.ENvH735Jl8(2070);
+            buttonYUp.Text = KeyLookup.Get(2070);
             buttonYUp.UseVisualStyleBackColor = true;
             buttonYUp.Click += ButtonYUp_Click;
             //
             // buttonXZoomIn
             //
             buttonXZoomIn.Location = new Point(105, 656);
-            buttonXZoomIn.Name = KeyLookup.ENvH735Jl8(2076);
+            buttonXZoomIn.Name = KeyLookup.Get(2076);
             buttonXZoomIn.Size = new Size(40, 30);
             buttonXZoomIn.TabIndex = 5;
-            buttonXZoomIn.Text = KeyLookup.ENvH735Jl8(2102);
+            buttonXZoomIn.Text = KeyLookup.Get(2102);
             buttonXZoomIn.UseVisualStyleBackColor = true;
             buttonXZoomIn.Click += ButtonXZoomIn_Click;
             //
             // buttonXZoomOut
             //
             buttonXZoomOut.Location = new Point(13, 656);
-            buttonXZoomOut.Name = KeyLookup.ENvH735Jl8(2110);
+            buttonXZoomOut.Name = KeyLookup.Get(2110);
             buttonXZoomOut.Size = new Size(40, 30);
             buttonXZoomOut.TabIndex = 6;
-            buttonXZoomOut.Text = KeyLookup.ENvH735Jl8(2138);
+            buttonXZoomOut.Text = KeyLookup.Get(2138);
             buttonXZoomOut.UseVisualStyleBackColor = true;
             buttonXZoomOut.Click += ButtonXZoomOut_Click;
             //
             // buttonXBack
             //
             buttonXBack.Location = new Point(268, 656);
-            buttonXBack.Name = KeyLookup.ENvH735Jl8(2146);
+            buttonXBack.Name = KeyLookup.Get(2146);
             buttonXBack.Size = new Size(40, 30);
             buttonXBack.TabIndex = 8;
-            buttonXBack.Text = KeyLookup.ENvH735Jl8(2182);
+            buttonXBack.Text = KeyLookup.Get(2182);
             buttonXBack.UseVisualStyleBackColor = true;
             buttonXBack.Click += ButtonXBack_Click;
             //
             // buttonXForward
             //
             buttonXForward.Location = new Point(176, 656);
-            buttonXForward.Name = KeyLookup.ENvH735Jl8(2188);
+            buttonXForward.Name = KeyLookup.Get(2188);
             buttonXForward.Size = new Size(40, 30);
             buttonXForward.TabIndex = 7;
-            buttonXForward.Text = KeyLookup.ENvH735Jl8(2222);
+            buttonXForward.Text = KeyLookup.Get(2222);
             buttonXForward.UseVisualStyleBackColor = true;
             buttonXForward.Click += ButtonXForward_Click;
             //
@@ -1911,37 +1910,37 @@ namespace talleza
             //
             checkBoxPause.AutoSize = true;
             checkBoxPause.Location = new Point(576, 683);
-            checkBoxPause.Name = KeyLookup.ENvH735Jl8(2228);
+            checkBoxPause.Name = KeyLookup.Get(2228);
             checkBoxPause.Size = new Size(48, 16);
             checkBoxPause.TabIndex = 9;
-            checkBoxPause.Text = KeyLookup.ENvH735Jl8(2250);
+            checkBoxPause.Text = KeyLookup.Get(2250);
             checkBoxPause.UseVisualStyleBackColor = true;
             checkBoxPause.CheckedChanged += CheckBoxPause_CheckedChanged;
             //
             // buttonRecord
             //
             buttonRecord.Location = new Point(820, 216);
-            buttonRecord.Name = KeyLookup.ENvH735Jl8(2258);
+            buttonRecord.Name = KeyLookup.Get(2258);
             buttonRecord.Size = new Size(142, 30);
             buttonRecord.TabIndex = 10;
-            buttonRecord.Text = KeyLookup.ENvH735Jl8(2282);
+            buttonRecord.Text = KeyLookup.Get(2282);
             buttonRecord.UseVisualStyleBackColor = true;
             buttonRecord.Click += ButtonRecord_Click;
             //
             // labelRecordTime
             //
             labelRecordTime.AutoSize = true;
-            labelRecordTime.Font = new Font(KeyLookup.ENvH735Jl8(2294), 16f);
+            labelRecordTime.Font = new Font(KeyLookup.Get(2294), 16f);
             labelRecordTime.Location = new Point(842, 249);
-            labelRecordTime.Name = KeyLookup.ENvH735Jl8(2302);
+            labelRecordTime.Name = KeyLookup.Get(2302);
             labelRecordTime.Size = new Size(98, 22);
             labelRecordTime.TabIndex = 11;
-            labelRecordTime.Text = KeyLookup.ENvH735Jl8(348);
+            labelRecordTime.Text = KeyLookup.Get(348);
             //
             // textBoxAddr
             //
             textBoxAddr.Location = new Point(486, 5);
-            textBoxAddr.Name = KeyLookup.ENvH735Jl8(2336);
+            textBoxAddr.Name = KeyLookup.Get(2336);
             textBoxAddr.Size = new Size(86, 21);
             textBoxAddr.TabIndex = 21;
             textBoxAddr.TextAlign = HorizontalAlignment.Center;
@@ -1949,10 +1948,10 @@ namespace talleza
             // buttonConnect
             //
             buttonConnect.Location = new Point(615, 4);
-            buttonConnect.Name = KeyLookup.ENvH735Jl8(2354);
+            buttonConnect.Name = KeyLookup.Get(2354);
             buttonConnect.Size = new Size(75, 23);
             buttonConnect.TabIndex = 20;
-            buttonConnect.Text = KeyLookup.ENvH735Jl8(458);
+            buttonConnect.Text = KeyLookup.Get(458);
             buttonConnect.UseVisualStyleBackColor = true;
             buttonConnect.Click += ButtonConnect_Click;
             //
@@ -1961,26 +1960,26 @@ namespace talleza
             labelConnectionStatus.AutoSize = true;
             labelConnectionStatus.ForeColor = Color.Gray;
             labelConnectionStatus.Location = new Point(592, 10);
-            labelConnectionStatus.Name = KeyLookup.ENvH735Jl8(2382);
+            labelConnectionStatus.Name = KeyLookup.Get(2382);
             labelConnectionStatus.Size = new Size(17, 12);
             labelConnectionStatus.TabIndex = 19;
-            labelConnectionStatus.Text = KeyLookup.ENvH735Jl8(2414);
+            labelConnectionStatus.Text = KeyLookup.Get(2414);
             //
             // labelAddr
             //
             labelAddr.AutoSize = true;
             labelAddr.Location = new Point(427, 9);
-            labelAddr.Name = KeyLookup.ENvH735Jl8(2420);
+            labelAddr.Name = KeyLookup.Get(2420);
             labelAddr.Size = new Size(53, 12);
             labelAddr.TabIndex = 18;
-            labelAddr.Text = KeyLookup.ENvH735Jl8(2436);
+            labelAddr.Text = KeyLookup.Get(2436);
             //
             // comboBoxParity
             //
             comboBoxParity.DropDownStyle = ComboBoxStyle.DropDownList;
             comboBoxParity.FormattingEnabled = true;
             comboBoxParity.Location = new Point(334, 6);
-            comboBoxParity.Name = KeyLookup.ENvH735Jl8(2448);
+            comboBoxParity.Name = KeyLookup.Get(2448);
             comboBoxParity.Size = new Size(86, 20);
             comboBoxParity.TabIndex = 17;
             //
@@ -1988,17 +1987,17 @@ namespace talleza
             //
             labelParity.AutoSize = true;
             labelParity.Location = new Point(299, 9);
-            labelParity.Name = KeyLookup.ENvH735Jl8(2470);
+            labelParity.Name = KeyLookup.Get(2470);
             labelParity.Size = new Size(29, 12);
             labelParity.TabIndex = 16;
-            labelParity.Text = KeyLookup.ENvH735Jl8(2486);
+            labelParity.Text = KeyLookup.Get(2486);
             //
             // comboBoxBaud
             //
             comboBoxBaud.DropDownStyle = ComboBoxStyle.DropDownList;
             comboBoxBaud.FormattingEnabled = true;
             comboBoxBaud.Location = new Point(202, 6);
-            comboBoxBaud.Name = KeyLookup.ENvH735Jl8(2494);
+            comboBoxBaud.Name = KeyLookup.Get(2494);
             comboBoxBaud.Size = new Size(86, 20);
             comboBoxBaud.TabIndex = 15;
             //
@@ -2006,46 +2005,46 @@ namespace talleza
             //
             labelBaud.AutoSize = true;
             labelBaud.Location = new Point(155, 9);
-            labelBaud.Name = KeyLookup.ENvH735Jl8(2512);
+            labelBaud.Name = KeyLookup.Get(2512);
             labelBaud.Size = new Size(41, 12);
             labelBaud.TabIndex = 14;
-            labelBaud.Text = KeyLookup.ENvH735Jl8(2528);
+            labelBaud.Text = KeyLookup.Get(2528);
             //
             // labelPort
             //
             labelPort.AutoSize = true;
             labelPort.Location = new Point(12, 9);
-            labelPort.Name = KeyLookup.ENvH735Jl8(154);
+            labelPort.Name = KeyLookup.Get(154);
             labelPort.Size = new Size(41, 12);
             labelPort.TabIndex = 13;
-            labelPort.Text = KeyLookup.ENvH735Jl8(2538);
+            labelPort.Text = KeyLookup.Get(2538);
             //
             // comboBoxPort
             //
             comboBoxPort.DropDownStyle = ComboBoxStyle.DropDownList;
             comboBoxPort.FormattingEnabled = true;
             comboBoxPort.Location = new Point(59, 6);
-            comboBoxPort.Name = KeyLookup.ENvH735Jl8(2548);
+            comboBoxPort.Name = KeyLookup.Get(2548);
             comboBoxPort.Size = new Size(86, 20);
             comboBoxPort.TabIndex = 12;
             //
             // labelTipsLog
             //
-            labelTipsLog.Font = new Font(KeyLookup.ENvH735Jl8(2294), 12f);
+            labelTipsLog.Font = new Font(KeyLookup.Get(2294), 12f);
             labelTipsLog.Location = new Point(719, 4);
-            labelTipsLog.Name = KeyLookup.ENvH735Jl8(2566);
+            labelTipsLog.Name = KeyLookup.Get(2566);
             labelTipsLog.Size = new Size(243, 23);
             labelTipsLog.TabIndex = 22;
-            labelTipsLog.Text = KeyLookup.ENvH735Jl8(2590);
+            labelTipsLog.Text = KeyLookup.Get(2590);
             labelTipsLog.TextAlign = ContentAlignment.MiddleCenter;
             //
             // buttonAutoScale
             //
             buttonAutoScale.Location = new Point(344, 675);
-            buttonAutoScale.Name = KeyLookup.ENvH735Jl8(2606);
+            buttonAutoScale.Name = KeyLookup.Get(2606);
             buttonAutoScale.Size = new Size(65, 30);
             buttonAutoScale.TabIndex = 23;
-            buttonAutoScale.Text = KeyLookup.ENvH735Jl8(2626);
+            buttonAutoScale.Text = KeyLookup.Get(2626);
             buttonAutoScale.UseVisualStyleBackColor = true;
             buttonAutoScale.Click += ButtonAutoScale_Click;
             //
@@ -2053,10 +2052,10 @@ namespace talleza
             //
             checkBoxAutoScale.AutoSize = true;
             checkBoxAutoScale.Location = new Point(415, 683);
-            checkBoxAutoScale.Name = KeyLookup.ENvH735Jl8(2636);
+            checkBoxAutoScale.Name = KeyLookup.Get(2636);
             checkBoxAutoScale.Size = new Size(54, 16);
             checkBoxAutoScale.TabIndex = 24;
-            checkBoxAutoScale.Text = KeyLookup.ENvH735Jl8(2656);
+            checkBoxAutoScale.Text = KeyLookup.Get(2656);
             checkBoxAutoScale.UseVisualStyleBackColor = true;
             checkBoxAutoScale.CheckedChanged += CheckBoxAutoScale_CheckedChanged;
             //
@@ -2064,25 +2063,25 @@ namespace talleza
             //
             labelValueTitle.AutoSize = true;
             labelValueTitle.Location = new Point(819, 36);
-            labelValueTitle.Name = KeyLookup.ENvH735Jl8(2666);
+            labelValueTitle.Name = KeyLookup.Get(2666);
             labelValueTitle.Size = new Size(41, 12);
             labelValueTitle.TabIndex = 25;
-            labelValueTitle.Text = KeyLookup.ENvH735Jl8(2682);
+            labelValueTitle.Text = KeyLookup.Get(2682);
             //
             // labelMinTitle
             //
             labelMinTitle.AutoSize = true;
             labelMinTitle.Location = new Point(819, 93);
-            labelMinTitle.Name = KeyLookup.ENvH735Jl8(2692);
+            labelMinTitle.Name = KeyLookup.Get(2692);
             labelMinTitle.Size = new Size(41, 12);
             labelMinTitle.TabIndex = 26;
-            labelMinTitle.Text = KeyLookup.ENvH735Jl8(2708);
+            labelMinTitle.Text = KeyLookup.Get(2708);
             //
             // textBoxValue
             //
-            textBoxValue.Font = new Font(KeyLookup.ENvH735Jl8(2718), 16f);
+            textBoxValue.Font = new Font(KeyLookup.Get(2718), 16f);
             textBoxValue.Location = new Point(821, 51);
-            textBoxValue.Name = KeyLookup.ENvH735Jl8(2726);
+            textBoxValue.Name = KeyLookup.Get(2726);
             textBoxValue.ReadOnly = true;
             textBoxValue.Size = new Size(141, 32);
             textBoxValue.TabIndex = 28;
@@ -2091,7 +2090,7 @@ namespace talleza
             // textBoxMin
             //
             textBoxMin.Location = new Point(877, 90);
-            textBoxMin.Name = KeyLookup.ENvH735Jl8(2750);
+            textBoxMin.Name = KeyLookup.Get(2750);
             textBoxMin.ReadOnly = true;
             textBoxMin.Size = new Size(85, 21);
             textBoxMin.TabIndex = 29;
@@ -2101,15 +2100,15 @@ namespace talleza
             //
             labelMaxTitle.AutoSize = true;
             labelMaxTitle.Location = new Point(819, 118);
-            labelMaxTitle.Name = KeyLookup.ENvH735Jl8(2766);
+            labelMaxTitle.Name = KeyLookup.Get(2766);
             labelMaxTitle.Size = new Size(41, 12);
             labelMaxTitle.TabIndex = 27;
-            labelMaxTitle.Text = KeyLookup.ENvH735Jl8(2782);
+            labelMaxTitle.Text = KeyLookup.Get(2782);
             //
             // textBoxMax
             //
             textBoxMax.Location = new Point(877, 115);
-            textBoxMax.Name = KeyLookup.ENvH735Jl8(2792);
+            textBoxMax.Name = KeyLookup.Get(2792);
             textBoxMax.ReadOnly = true;
             textBoxMax.Size = new Size(85, 21);
             textBoxMax.TabIndex = 30;
@@ -2118,7 +2117,7 @@ namespace talleza
             // textBoxAverage
             //
             textBoxAverage.Location = new Point(877, 140);
-            textBoxAverage.Name = KeyLookup.ENvH735Jl8(2808);
+            textBoxAverage.Name = KeyLookup.Get(2808);
             textBoxAverage.ReadOnly = true;
             textBoxAverage.Size = new Size(85, 21);
             textBoxAverage.TabIndex = 39;
@@ -2128,28 +2127,28 @@ namespace talleza
             //
             labelAverageTitle.AutoSize = true;
             labelAverageTitle.Location = new Point(819, 143);
-            labelAverageTitle.Name = KeyLookup.ENvH735Jl8(2824);
+            labelAverageTitle.Name = KeyLookup.Get(2824);
             labelAverageTitle.Size = new Size(41, 12);
             labelAverageTitle.TabIndex = 38;
-            labelAverageTitle.Text = KeyLookup.ENvH735Jl8(2842);
+            labelAverageTitle.Text = KeyLookup.Get(2842);
             //
             // buttonClearChart
             //
             buttonClearChart.Location = new Point(493, 675);
-            buttonClearChart.Name = KeyLookup.ENvH735Jl8(2852);
+            buttonClearChart.Name = KeyLookup.Get(2852);
             buttonClearChart.Size = new Size(65, 30);
             buttonClearChart.TabIndex = 42;
-            buttonClearChart.Text = KeyLookup.ENvH735Jl8(2874);
+            buttonClearChart.Text = KeyLookup.Get(2874);
             buttonClearChart.UseVisualStyleBackColor = true;
             buttonClearChart.Click += ButtonClearChart_Click;
             //
             // buttonResetAxisX
             //
             buttonResetAxisX.Location = new Point(344, 639);
-            buttonResetAxisX.Name = KeyLookup.ENvH735Jl8(2886);
+            buttonResetAxisX.Name = KeyLookup.Get(2886);
             buttonResetAxisX.Size = new Size(65, 30);
             buttonResetAxisX.TabIndex = 43;
-            buttonResetAxisX.Text = KeyLookup.ENvH735Jl8(2908);
+            buttonResetAxisX.Text = KeyLookup.Get(2908);
             buttonResetAxisX.UseVisualStyleBackColor = true;
             buttonResetAxisX.Click += ButtonResetAxisX_Click;
             //
@@ -2157,9 +2156,9 @@ namespace talleza
             //
             comboBoxChartType.DropDownStyle = ComboBoxStyle.DropDownList;
             comboBoxChartType.FormattingEnabled = true;
-            comboBoxChartType.Items.AddRange(new object[] { KeyLookup.ENvH735Jl8(2918), KeyLookup.ENvH735Jl8(2926) });
+            comboBoxChartType.Items.AddRange(new object[] { KeyLookup.Get(2918), KeyLookup.Get(2926) });
             comboBoxChartType.Location = new Point(493, 645);
-            comboBoxChartType.Name = KeyLookup.ENvH735Jl8(2938);
+            comboBoxChartType.Name = KeyLookup.Get(2938);
             comboBoxChartType.Size = new Size(65, 20);
             comboBoxChartType.TabIndex = 44;
             comboBoxChartType.SelectedIndexChanged += ComboBoxChartType_SelectedIndexChanged;
@@ -2168,10 +2167,10 @@ namespace talleza
             //
             checkBoxMarker.AutoSize = true;
             checkBoxMarker.Location = new Point(576, 647);
-            checkBoxMarker.Name = KeyLookup.ENvH735Jl8(2968);
+            checkBoxMarker.Name = KeyLookup.Get(2968);
             checkBoxMarker.Size = new Size(60, 16);
             checkBoxMarker.TabIndex = 45;
-            checkBoxMarker.Text = KeyLookup.ENvH735Jl8(2998);
+            checkBoxMarker.Text = KeyLookup.Get(2998);
             checkBoxMarker.UseVisualStyleBackColor = true;
             checkBoxMarker.CheckedChanged += CheckBoxMarker_CheckedChanged;
             //
@@ -2185,133 +2184,133 @@ namespace talleza
                 statusLabelFailTitle, statusLabelFail
             });
             statusStrip.Location = new Point(0, 722);
-            statusStrip.Name = KeyLookup.ENvH735Jl8(3008);
+            statusStrip.Name = KeyLookup.Get(3008);
             statusStrip.Size = new Size(977, 22);
             statusStrip.TabIndex = 46;
-            statusStrip.Text = KeyLookup.ENvH735Jl8(3026);
+            statusStrip.Text = KeyLookup.Get(3026);
             //
             // statusLabelKindTitle
             //
-            statusLabelKindTitle.Name = KeyLookup.ENvH735Jl8(3054);
+            statusLabelKindTitle.Name = KeyLookup.Get(3054);
             statusLabelKindTitle.Size = new Size(35, 17);
-            statusLabelKindTitle.Text = KeyLookup.ENvH735Jl8(3100);
+            statusLabelKindTitle.Text = KeyLookup.Get(3100);
             //
             // statusLabelKind
             //
-            statusLabelKind.Name = KeyLookup.ENvH735Jl8(3110);
+            statusLabelKind.Name = KeyLookup.Get(3110);
             statusLabelKind.Size = new Size(56, 17);
-            statusLabelKind.Text = KeyLookup.ENvH735Jl8(3132);
+            statusLabelKind.Text = KeyLookup.Get(3132);
             //
             // statusSeparator1
             //
-            statusSeparator1.Name = KeyLookup.ENvH735Jl8(3156);
+            statusSeparator1.Name = KeyLookup.Get(3156);
             statusSeparator1.Size = new Size(11, 17);
-            statusSeparator1.Text = KeyLookup.ENvH735Jl8(3204);
+            statusSeparator1.Text = KeyLookup.Get(3204);
             //
             // statusLabelConditionTitle
             //
-            statusLabelConditionTitle.Name = KeyLookup.ENvH735Jl8(3210);
+            statusLabelConditionTitle.Name = KeyLookup.Get(3210);
             statusLabelConditionTitle.Size = new Size(59, 17);
-            statusLabelConditionTitle.Text = KeyLookup.ENvH735Jl8(3256);
+            statusLabelConditionTitle.Text = KeyLookup.Get(3256);
             //
             // statusLabelCondition
             //
             statusLabelCondition.AutoSize = false;
-            statusLabelCondition.Name = KeyLookup.ENvH735Jl8(3270);
+            statusLabelCondition.Name = KeyLookup.Get(3270);
             statusLabelCondition.Size = new Size(60, 17);
-            statusLabelCondition.Text = KeyLookup.ENvH735Jl8(3296);
+            statusLabelCondition.Text = KeyLookup.Get(3296);
             //
             // statusSeparator2
             //
-            statusSeparator2.Name = KeyLookup.ENvH735Jl8(3310);
+            statusSeparator2.Name = KeyLookup.Get(3310);
             statusSeparator2.Size = new Size(11, 17);
-            statusSeparator2.Text = KeyLookup.ENvH735Jl8(3204);
+            statusSeparator2.Text = KeyLookup.Get(3204);
             //
             // statusLabelSpecTitle
             //
-            statusLabelSpecTitle.Name = KeyLookup.ENvH735Jl8(3356);
+            statusLabelSpecTitle.Name = KeyLookup.Get(3356);
             statusLabelSpecTitle.Size = new Size(59, 17);
-            statusLabelSpecTitle.Text = KeyLookup.ENvH735Jl8(3402);
+            statusLabelSpecTitle.Text = KeyLookup.Get(3402);
             //
             // statusLabelSpec
             //
             statusLabelSpec.AutoSize = false;
-            statusLabelSpec.Name = KeyLookup.ENvH735Jl8(3416);
+            statusLabelSpec.Name = KeyLookup.Get(3416);
             statusLabelSpec.Size = new Size(80, 17);
-            statusLabelSpec.Text = KeyLookup.ENvH735Jl8(322);
+            statusLabelSpec.Text = KeyLookup.Get(322);
             //
             // statusSeparator3
             //
-            statusSeparator3.Name = KeyLookup.ENvH735Jl8(3436);
+            statusSeparator3.Name = KeyLookup.Get(3436);
             statusSeparator3.Size = new Size(11, 17);
-            statusSeparator3.Text = KeyLookup.ENvH735Jl8(3204);
+            statusSeparator3.Text = KeyLookup.Get(3204);
             //
             // statusLabelRateTitle
             //
-            statusLabelRateTitle.Name = KeyLookup.ENvH735Jl8(3482);
+            statusLabelRateTitle.Name = KeyLookup.Get(3482);
             statusLabelRateTitle.Size = new Size(59, 17);
-            statusLabelRateTitle.Text = KeyLookup.ENvH735Jl8(3528);
+            statusLabelRateTitle.Text = KeyLookup.Get(3528);
             //
             // statusLabelRate
             //
             statusLabelRate.AutoSize = false;
-            statusLabelRate.Name = KeyLookup.ENvH735Jl8(3542);
+            statusLabelRate.Name = KeyLookup.Get(3542);
             statusLabelRate.Size = new Size(30, 17);
-            statusLabelRate.Text = KeyLookup.ENvH735Jl8(368);
+            statusLabelRate.Text = KeyLookup.Get(368);
             //
             // statusSeparator4
             //
-            statusSeparator4.Name = KeyLookup.ENvH735Jl8(3560);
+            statusSeparator4.Name = KeyLookup.Get(3560);
             statusSeparator4.Size = new Size(11, 17);
-            statusSeparator4.Text = KeyLookup.ENvH735Jl8(3204);
+            statusSeparator4.Text = KeyLookup.Get(3204);
             //
             // statusLabelOriginTitle
             //
-            statusLabelOriginTitle.Name = KeyLookup.ENvH735Jl8(3606);
+            statusLabelOriginTitle.Name = KeyLookup.Get(3606);
             statusLabelOriginTitle.Size = new Size(59, 17);
-            statusLabelOriginTitle.Text = KeyLookup.ENvH735Jl8(3654);
+            statusLabelOriginTitle.Text = KeyLookup.Get(3654);
             //
             // statusLabelOrigin
             //
             statusLabelOrigin.AutoSize = false;
-            statusLabelOrigin.Name = KeyLookup.ENvH735Jl8(3668);
+            statusLabelOrigin.Name = KeyLookup.Get(3668);
             statusLabelOrigin.Size = new Size(22, 17);
-            statusLabelOrigin.Text = KeyLookup.ENvH735Jl8(3690);
+            statusLabelOrigin.Text = KeyLookup.Get(3690);
             //
             // statusSeparator5
             //
-            statusSeparator5.Name = KeyLookup.ENvH735Jl8(3698);
+            statusSeparator5.Name = KeyLookup.Get(3698);
             statusSeparator5.Size = new Size(11, 17);
-            statusSeparator5.Text = KeyLookup.ENvH735Jl8(3204);
+            statusSeparator5.Text = KeyLookup.Get(3204);
             //
             // statusLabelFailTitle
             //
-            statusLabelFailTitle.Name = KeyLookup.ENvH735Jl8(3744);
+            statusLabelFailTitle.Name = KeyLookup.Get(3744);
             statusLabelFailTitle.Size = new Size(107, 17);
-            statusLabelFailTitle.Text = KeyLookup.ENvH735Jl8(3790);
+            statusLabelFailTitle.Text = KeyLookup.Get(3790);
             //
             // statusLabelFail
             //
-            statusLabelFail.Name = KeyLookup.ENvH735Jl8(3812);
+            statusLabelFail.Name = KeyLookup.Get(3812);
             statusLabelFail.Size = new Size(18, 17);
-            statusLabelFail.Text = KeyLookup.ENvH735Jl8(3690);
+            statusLabelFail.Text = KeyLookup.Get(3690);
             //
             // labelStatusText
             //
             labelStatusText.Location = new Point(912, 36);
-            labelStatusText.Name = KeyLookup.ENvH735Jl8(3842);
+            labelStatusText.Name = KeyLookup.Get(3842);
             labelStatusText.Size = new Size(50, 12);
             labelStatusText.TabIndex = 47;
-            labelStatusText.Text = KeyLookup.ENvH735Jl8(3862);
+            labelStatusText.Text = KeyLookup.Get(3862);
             labelStatusText.TextAlign = ContentAlignment.MiddleRight;
             //
             // buttonRegister
             //
             buttonRegister.Location = new Point(821, 537);
-            buttonRegister.Name = KeyLookup.ENvH735Jl8(3874);
+            buttonRegister.Name = KeyLookup.Get(3874);
             buttonRegister.Size = new Size(65, 30);
             buttonRegister.TabIndex = 48;
-            buttonRegister.Text = KeyLookup.ENvH735Jl8(3914);
+            buttonRegister.Text = KeyLookup.Get(3914);
             buttonRegister.UseVisualStyleBackColor = true;
             buttonRegister.Visible = false;
             buttonRegister.Click += ButtonRegister_Click;
@@ -2319,17 +2318,17 @@ namespace talleza
             // buttonUpdate
             //
             buttonUpdate.Location = new Point(897, 537);
-            buttonUpdate.Name = KeyLookup.ENvH735Jl8(3926);
+            buttonUpdate.Name = KeyLookup.Get(3926);
             buttonUpdate.Size = new Size(65, 30);
             buttonUpdate.TabIndex = 49;
-            buttonUpdate.Text = KeyLookup.ENvH735Jl8(3960);
+            buttonUpdate.Text = KeyLookup.Get(3960);
             buttonUpdate.UseVisualStyleBackColor = true;
             buttonUpdate.Click += ButtonUpdate_Click;
             //
             // textBoxStdDev
             //
             textBoxStdDev.Location = new Point(877, 165);
-            textBoxStdDev.Name = KeyLookup.ENvH735Jl8(3972);
+            textBoxStdDev.Name = KeyLookup.Get(3972);
             textBoxStdDev.ReadOnly = true;
             textBoxStdDev.Size = new Size(85, 21);
             textBoxStdDev.TabIndex = 51;
@@ -2339,37 +2338,37 @@ namespace talleza
             //
             labelStdDevTitle.AutoSize = true;
             labelStdDevTitle.Location = new Point(819, 168);
-            labelStdDevTitle.Name = KeyLookup.ENvH735Jl8(3986);
+            labelStdDevTitle.Name = KeyLookup.Get(3986);
             labelStdDevTitle.Size = new Size(41, 12);
             labelStdDevTitle.TabIndex = 50;
-            labelStdDevTitle.Text = KeyLookup.ENvH735Jl8(4002);
+            labelStdDevTitle.Text = KeyLookup.Get(4002);
             //
             // radioPerHour
             //
             radioPerHour.AutoSize = true;
             radioPerHour.Checked = true;
             radioPerHour.Location = new Point(821, 391);
-            radioPerHour.Name = KeyLookup.ENvH735Jl8(4012);
+            radioPerHour.Name = KeyLookup.Get(4012);
             radioPerHour.Size = new Size(47, 16);
             radioPerHour.TabIndex = 52;
             radioPerHour.TabStop = true;
-            radioPerHour.Text = KeyLookup.ENvH735Jl8(4024);
+            radioPerHour.Text = KeyLookup.Get(4024);
             radioPerHour.UseVisualStyleBackColor = true;
             //
             // radioPerSecond
             //
             radioPerSecond.AutoSize = true;
             radioPerSecond.Location = new Point(867, 391);
-            radioPerSecond.Name = KeyLookup.ENvH735Jl8(4032);
+            radioPerSecond.Name = KeyLookup.Get(4032);
             radioPerSecond.Size = new Size(47, 16);
             radioPerSecond.TabIndex = 53;
-            radioPerSecond.Text = KeyLookup.ENvH735Jl8(4046);
+            radioPerSecond.Text = KeyLookup.Get(4046);
             radioPerSecond.UseVisualStyleBackColor = true;
             //
             // textBoxFlowRate
             //
             textBoxFlowRate.Location = new Point(821, 412);
-            textBoxFlowRate.Name = KeyLookup.ENvH735Jl8(4054);
+            textBoxFlowRate.Name = KeyLookup.Get(4054);
             textBoxFlowRate.ReadOnly = true;
             textBoxFlowRate.Size = new Size(109, 21);
             textBoxFlowRate.TabIndex = 55;
@@ -2378,10 +2377,10 @@ namespace talleza
             // buttonResetRate
             //
             buttonResetRate.Location = new Point(821, 437);
-            buttonResetRate.Name = KeyLookup.ENvH735Jl8(4066);
+            buttonResetRate.Name = KeyLookup.Get(4066);
             buttonResetRate.Size = new Size(141, 30);
             buttonResetRate.TabIndex = 56;
-            buttonResetRate.Text = KeyLookup.ENvH735Jl8(4090);
+            buttonResetRate.Text = KeyLookup.Get(4090);
             buttonResetRate.UseVisualStyleBackColor = true;
             buttonResetRate.Click += ButtonResetRate_Click;
             //
@@ -2389,58 +2388,58 @@ namespace talleza
             //
             checkBoxHoldRate.AutoSize = true;
             checkBoxHoldRate.Location = new Point(914, 391);
-            checkBoxHoldRate.Name = KeyLookup.ENvH735Jl8(4098);
+            checkBoxHoldRate.Name = KeyLookup.Get(4098);
             checkBoxHoldRate.Size = new Size(48, 16);
             checkBoxHoldRate.TabIndex = 57;
-            checkBoxHoldRate.Text = KeyLookup.ENvH735Jl8(4122);
+            checkBoxHoldRate.Text = KeyLookup.Get(4122);
             checkBoxHoldRate.UseVisualStyleBackColor = true;
             //
             // labelRateTime
             //
             labelRateTime.AutoSize = true;
-            labelRateTime.Font = new Font(KeyLookup.ENvH735Jl8(2294), 16f);
+            labelRateTime.Font = new Font(KeyLookup.Get(2294), 16f);
             labelRateTime.Location = new Point(842, 470);
-            labelRateTime.Name = KeyLookup.ENvH735Jl8(4130);
+            labelRateTime.Name = KeyLookup.Get(4130);
             labelRateTime.Size = new Size(98, 22);
             labelRateTime.TabIndex = 58;
-            labelRateTime.Text = KeyLookup.ENvH735Jl8(348);
+            labelRateTime.Text = KeyLookup.Get(348);
             //
             // labelRateUnit
             //
             labelRateUnit.AutoSize = true;
             labelRateUnit.Location = new Point(934, 416);
-            labelRateUnit.Name = KeyLookup.ENvH735Jl8(4152);
+            labelRateUnit.Name = KeyLookup.Get(4152);
             labelRateUnit.Size = new Size(23, 12);
             labelRateUnit.TabIndex = 59;
-            labelRateUnit.Text = KeyLookup.ENvH735Jl8(368);
+            labelRateUnit.Text = KeyLookup.Get(368);
             //
             // buttonResetDevice
             //
             buttonResetDevice.Location = new Point(673, 639);
-            buttonResetDevice.Name = KeyLookup.ENvH735Jl8(4174);
+            buttonResetDevice.Name = KeyLookup.Get(4174);
             buttonResetDevice.Size = new Size(65, 30);
             buttonResetDevice.TabIndex = 60;
-            buttonResetDevice.Text = KeyLookup.ENvH735Jl8(4194);
+            buttonResetDevice.Text = KeyLookup.Get(4194);
             buttonResetDevice.UseVisualStyleBackColor = true;
             buttonResetDevice.Click += ButtonResetDevice_Click;
             //
             // buttonSetDeviceCode
             //
             buttonSetDeviceCode.Location = new Point(673, 675);
-            buttonSetDeviceCode.Name = KeyLookup.ENvH735Jl8(4202);
+            buttonSetDeviceCode.Name = KeyLookup.Get(4202);
             buttonSetDeviceCode.Size = new Size(81, 30);
             buttonSetDeviceCode.TabIndex = 61;
-            buttonSetDeviceCode.Text = KeyLookup.ENvH735Jl8(4228);
+            buttonSetDeviceCode.Text = KeyLookup.Get(4228);
             buttonSetDeviceCode.UseVisualStyleBackColor = true;
             buttonSetDeviceCode.Click += ButtonSetDeviceCode_Click;
             //
             // buttonAddSingle
             //
             buttonAddSingle.Location = new Point(821, 311);
-            buttonAddSingle.Name = KeyLookup.ENvH735Jl8(4242);
+            buttonAddSingle.Name = KeyLookup.Get(4242);
             buttonAddSingle.Size = new Size(142, 30);
             buttonAddSingle.TabIndex = 62;
-            buttonAddSingle.Text = KeyLookup.ENvH735Jl8(4278);
+            buttonAddSingle.Text = KeyLookup.Get(4278);
             buttonAddSingle.UseVisualStyleBackColor = true;
             buttonAddSingle.Click += ButtonAddSingle_Click;
             //
@@ -2504,10 +2503,10 @@ namespace talleza
             this.Controls.Add(buttonYZoomIn);
             this.Controls.Add(FmChart);
             this.FormBorderStyle = FormBorderStyle.FixedSingle;
-            this.Icon = (Icon)resources.GetObject(KeyLookup.ENvH735Jl8(4290));
-            this.Name = KeyLookup.ENvH735Jl8(4314);
+            this.Icon = (Icon)resources.GetObject(KeyLookup.Get(4290));
+            this.Name = KeyLookup.Get(4314);
             this.StartPosition = FormStartPosition.CenterScreen;
-            this.Text = KeyLookup.ENvH735Jl8(4334);
+            this.Text = KeyLookup.Get(4334);
             this.FormClosing += FormMain_FormClosing;
             this.Load += FormMain_Load;
             this.LocationChanged += FormMain_LocationChanged;

@@ -32,9 +32,9 @@ namespace talleza
             listView.HeaderStyle = ColumnHeaderStyle.Nonclickable;
             listView.GridLines = true;
 
-            listView.Columns.Add(KeyLookup.GetS(4810), 55, HorizontalAlignment.Left);
-            listView.Columns.Add(KeyLookup.GetS(4818), 90, HorizontalAlignment.Left);
-            listView.Columns.Add(KeyLookup.GetS(4826), 90, HorizontalAlignment.Right);
+            listView.Columns.Add(KeyLookup.Get(4810), 55, HorizontalAlignment.Left);
+            listView.Columns.Add(KeyLookup.Get(4818), 90, HorizontalAlignment.Left);
+            listView.Columns.Add(KeyLookup.Get(4826), 90, HorizontalAlignment.Right);
         }
 
         void btnClearClick(object sender, EventArgs e)
@@ -57,7 +57,7 @@ namespace talleza
             if (valueList.Count > 0)
             {
 
-                if (MessageBox.Show(KeyLookup.GetS(4834), KeyLookup.GetS(4882), MessageBoxButtons.YesNo) == DialogResult.Yes)
+                if (MessageBox.Show(KeyLookup.Get(4834), KeyLookup.Get(4882), MessageBoxButtons.YesNo) == DialogResult.Yes)
                 {
                     clear();
                     Hide();
@@ -74,7 +74,7 @@ namespace talleza
 
             if (value != null && value.Length > 0 && ThreadSafeControls.MatchesPattern(value))
             {
-                string time = DateTime.Now.ToString(KeyLookup.GetS(4890));
+                string time = DateTime.Now.ToString(KeyLookup.Get(4890));
                 timeList.Add(time);
                 valueList.Add(value);
                 ListViewItem lvi = new ListViewItem();
@@ -89,35 +89,35 @@ namespace talleza
             if (valueList.Count > 0)
             {
                 SaveFileDialog saveFileDialog = new SaveFileDialog();
-                saveFileDialog.DefaultExt = KeyLookup.GetS(584);
+                saveFileDialog.DefaultExt = KeyLookup.Get(584);
                 saveFileDialog.AddExtension = true;
-                saveFileDialog.FileName = KeyLookup.GetS(596) + DateTime.Now.ToString(KeyLookup.GetS(612));
+                saveFileDialog.FileName = KeyLookup.Get(596) + DateTime.Now.ToString(KeyLookup.Get(612));
 
                 if (saveFileDialog.ShowDialog() == DialogResult.OK)
                 {
                     try
                     {
-                        using (StreamWriter sw = new StreamWriter(saveFileDialog.FileName, false, Encoding.GetEncoding(KeyLookup.GetS(1428))))
+                        using (StreamWriter sw = new StreamWriter(saveFileDialog.FileName, false, Encoding.GetEncoding(KeyLookup.Get(1428))))
                         {
-                            sw.WriteLine(KeyLookup.GetS(4918));
+                            sw.WriteLine(KeyLookup.Get(4918));
                             for (int i = 0; i < valueList.Count; i++)
                             {
-                                sw.WriteLine((i + 1).ToString() + KeyLookup.GetS(4948) + timeList[i] + KeyLookup.GetS(4958) + valueList[i] + KeyLookup.GetS(4970));
+                                sw.WriteLine((i + 1).ToString() + KeyLookup.Get(4948) + timeList[i] + KeyLookup.Get(4958) + valueList[i] + KeyLookup.Get(4970));
                             }
                             sw.Flush();
                             clear();
-                            MessageBox.Show(KeyLookup.GetS(4976));
+                            MessageBox.Show(KeyLookup.Get(4976));
                         }
                     }
                     catch
                     {
-                        MessageBox.Show(KeyLookup.GetS(4988));
+                        MessageBox.Show(KeyLookup.Get(4988));
                     }
                 }
             }
             else
             {
-                MessageBox.Show(KeyLookup.GetS(5000));
+                MessageBox.Show(KeyLookup.Get(5000));
             }
         }
 
@@ -141,7 +141,7 @@ namespace talleza
             this.listView.HeaderStyle = System.Windows.Forms.ColumnHeaderStyle.None;
             this.listView.HideSelection = false;
             this.listView.Location = new System.Drawing.Point(12, 12);
-            this.listView.Name = KeyLookup.GetS(5014);
+            this.listView.Name = KeyLookup.Get(5014);
             this.listView.Size = new System.Drawing.Size(241, 328);
             this.listView.TabIndex = 0;
             this.listView.UseCompatibleStateImageBehavior = false;
@@ -149,20 +149,20 @@ namespace talleza
             // btnClear
             // 
             this.btnClear.Location = new System.Drawing.Point(97, 346);
-            this.btnClear.Name = KeyLookup.GetS(2852);
+            this.btnClear.Name = KeyLookup.Get(2852);
             this.btnClear.Size = new System.Drawing.Size(75, 23);
             this.btnClear.TabIndex = 1;
-            this.btnClear.Text = KeyLookup.GetS(5036);
+            this.btnClear.Text = KeyLookup.Get(5036);
             this.btnClear.UseVisualStyleBackColor = true;
             this.btnClear.Click += new System.EventHandler(this.btnClearClick);
             // 
             // btnSave
             // 
             this.btnSave.Location = new System.Drawing.Point(178, 346);
-            this.btnSave.Name = KeyLookup.GetS(5044);
+            this.btnSave.Name = KeyLookup.Get(5044);
             this.btnSave.Size = new System.Drawing.Size(75, 23);
             this.btnSave.TabIndex = 2;
-            this.btnSave.Text = KeyLookup.GetS(5064);
+            this.btnSave.Text = KeyLookup.Get(5064);
             this.btnSave.UseVisualStyleBackColor = true;
             this.btnSave.Click += new System.EventHandler(this.btnSaveClick);
             // 
@@ -175,9 +175,9 @@ namespace talleza
             this.Controls.Add(this.btnClear);
             this.Controls.Add(this.listView);
             this.FormBorderStyle = System.Windows.Forms.FormBorderStyle.FixedToolWindow;
-            this.Name = KeyLookup.GetS(5072);
+            this.Name = KeyLookup.Get(5072);
             this.StartPosition = System.Windows.Forms.FormStartPosition.Manual;
-            this.Text = KeyLookup.GetS(5072);
+            this.Text = KeyLookup.Get(5072);
             this.TopMost = true;
             this.FormClosing += new System.Windows.Forms.FormClosingEventHandler(this.FormSingleFormClosing);
             this.ResumeLayout(false);

@@ -14,7 +14,7 @@ namespace App.Encoding
             return sum;
         }
 
-        public static int N9G7oIncw(JObject a)
+        public static int ComputeChecksum(JObject a)
         {
             return ComputeChecksum(a.ToString(Newtonsoft.Json.Formatting.None));
         }

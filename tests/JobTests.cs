@@ -293,7 +293,7 @@ namespace talleza.Tests
                 Ui.Connect(form, Ui.FlowPort);
                 var amount = Ui.Get<TextBox>(form, "textBoxFlowRate");
                 var unit = Ui.Get<Label>(form, "labelRateUnit");
-                Assert.True(Ui.Until(() => BinaryRecords.PackedRecord.HeadingNames.Contains(unit.Text)));
+                Assert.True(Ui.Until(() => BinaryRecords.PackedRecord.HourUnitNames.Contains(unit.Text)));
                 Assert.True(Ui.Until(() => double.Parse(amount.Text) > 0));
 
                 Ui.Get<CheckBox>(form, "checkBoxHoldRate").Checked = true;
@@ -304,7 +304,7 @@ namespace talleza.Tests
                 Assert.True(Ui.Until(() => amount.Text != held));
 
                 Ui.Get<RadioButton>(form, "radioPerSecond").Checked = true;
-                Assert.True(Ui.Until(() => BinaryRecords.PackedRecord.FooterNames.Contains(unit.Text)));
+                Assert.True(Ui.Until(() => BinaryRecords.PackedRecord.SecondUnitNames.Contains(unit.Text)));
 
                 Ui.Pump(1500);
                 int resets = Ui.Count(Ui.DeviceLog(Ui.FlowPort), "at 12288");

@@ -41,17 +41,17 @@ namespace talleza.Tests
             var r = new PackedRecord();
             r.Parse(w, Header(0, kind));
 
-            Assert.Equal(-2L, r.GetIdentifier());
-            Assert.Equal((3, 10, 5, 65538), (r.GetSequence(), r.GetVersion(), r.GetOrigin(), r.GetLevel()));
+            Assert.Equal(-2L, r.GetValue());
+            Assert.Equal((3, 10, 5, 65538), (r.GetSequence(), r.GetRate(), r.GetOrigin(), r.GetLevel()));
             Assert.Equal("25.5", r.FormatHalfStatus());
             Assert.Equal(active, r.IsActive());
             Assert.Equal("12.34", r.FormatConditionBits());
-            Assert.Equal(num == 20 ? (2, 4) : (1, 2), (r.GetMark(), r.GetRank()));  // w10-11 are the token when num = 10
+            Assert.Equal(num == 20 ? (2, 4) : (1, 2), (r.GetDigits(), r.GetUnit()));  // w10-11 are the token when num = 10
             Assert.Equal(65538UL, r.GetToken());
             Assert.Equal(-3L, r.GetEntries()[0]);
             Assert.Equal(70000L, r.GetEntries()[39]);
             Assert.Equal(0xABCD1234u, r.GetChecksum());
-            Assert.Equal(0x0001000200030004L, r.GetTimestamp());
+            Assert.Equal(0x0001000200030004L, r.GetAccumulation());
 
             var copy = (PackedRecord)r.Clone();
             w[num] = 0x8000; w[num + 3] = 0xFFFC;
@@ -83,12 +83,12 @@ namespace talleza.Tests
             var weigh = Header(0, 1);
             Assert.Equal(0, PackedRecord.GetLabelIndex(weigh));
             Assert.Equal(KeyLookup.Get(5214), PackedRecord.GetLabel(weigh, 1, 0, "ABC", ""));
-            Assert.Equal(KeyLookup.Get(5284), PackedRecord.ResolveValue(Header(0, 0), 2, "ABC", ""));
+            Assert.Equal(KeyLookup.Get(5284), PackedRecord.ResolveUnit(Header(0, 0), 2, "ABC", ""));
 
             var volt = Header(0, 10);
             Assert.Equal(1, PackedRecord.GetLabelIndex(volt));
             Assert.Equal(KeyLookup.Get(5406), PackedRecord.GetLabel(volt, 6, 0, "ABC", ""));
-            Assert.Equal(KeyLookup.Get(342), PackedRecord.ResolveValue(volt, 6, "ABC", null));
+            Assert.Equal(KeyLookup.Get(342), PackedRecord.ResolveUnit(volt, 6, "ABC", null));
 
             var card = Header(0, 100);
             Assert.Equal(2, PackedRecord.GetLabelIndex(card));
@@ -98,7 +98,7 @@ namespace talleza.Tests
 
             Assert.Equal(0, PackedRecord.GetLabelIndex(null));
             Assert.Equal("", PackedRecord.GetLabel(null, 0, 2, "ABC", "lbf"));
-            Assert.Equal("", PackedRecord.ResolveValue(null, 0, "ABC", "lbf"));
+            Assert.Equal("", PackedRecord.ResolveUnit(null, 0, "ABC", "lbf"));
             Assert.Equal("", PackedRecord.GetLabel(Header(1, 100), 0, 2, "ABC", ""));
         }
 

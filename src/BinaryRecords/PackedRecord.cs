@@ -7,14 +7,14 @@ namespace BinaryRecords
 {
 	internal class PackedRecord : ICloneable
 	{
-		public long GetIdentifier()
+		public long GetValue()
 		{
-			return this.identifier;
+			return this.value;
 		}
 
-		public void SetIdentifier(long a)
+		public void SetValue(long a)
 		{
-			this.identifier = a;
+			this.value = a;
 		}
 
 		public int GetSequence()
@@ -27,14 +27,14 @@ namespace BinaryRecords
 			this.sequence = a;
 		}
 
-		public int GetVersion()
+		public int GetRate()
 		{
-			return this.version;
+			return this.rate;
 		}
 
-		public void SetVersion(int a)
+		public void SetRate(int a)
 		{
-			this.version = a;
+			this.rate = a;
 		}
 
 		public int GetOrigin()
@@ -97,24 +97,24 @@ namespace BinaryRecords
 			this.entries = a;
 		}
 
-		public int GetMark()
+		public int GetDigits()
 		{
-			return this.mark;
+			return this.digits;
 		}
 
-		public void SetMark(int a)
+		public void SetDigits(int a)
 		{
-			this.mark = a;
+			this.digits = a;
 		}
 
-		public int GetRank()
+		public int GetUnit()
 		{
-			return this.rank;
+			return this.unit;
 		}
 
-		public void SetRank(int a)
+		public void SetUnit(int a)
 		{
-			this.rank = a;
+			this.unit = a;
 		}
 
 		public uint GetChecksum()
@@ -127,49 +127,49 @@ namespace BinaryRecords
 			this.checksum = a;
 		}
 
-		public long GetTimestamp()
+		public long GetAccumulation()
 		{
-			return this.timestamp;
+			return this.accumulation;
 		}
 
-		public void SetTimestamp(long a)
+		public void SetAccumulation(long a)
 		{
-			this.timestamp = a;
+			this.accumulation = a;
 		}
 
 		public PackedRecord()
 		{
-			this.SetIdentifier(0L);
+			this.SetValue(0L);
 			this.SetSequence(0);
-			this.SetVersion(0);
+			this.SetRate(0);
 			this.SetOrigin(0);
 			this.SetToken(0UL);
 			this.SetEntries(new long[PackedRecord.EntryCount]);
-			this.SetMark(0);
-			this.SetRank(0);
+			this.SetDigits(0);
+			this.SetUnit(0);
 			this.SetChecksum(0U);
-			this.SetTimestamp(0L);
+			this.SetAccumulation(0L);
 		}
 
-		public void Parse(ushort[] a, SaveHeader b)
+		public void Parse(ushort[] words, SaveHeader header)
 		{
-			int num = b.IsDefault() ? PackedRecord.BlockOffsetLong : PackedRecord.BlockOffsetShort;
-			this.SetIdentifier((long)((int)(a[0] << 16 | a[1])));
-			this.SetSequence((int)a[2]);
-			this.SetVersion((int)a[3]);
-			this.SetOrigin((int)a[4]);
-			this.SetLevel((int)(a[5] << 16 | a[6]));
-			this.SetStatus((short)a[7]);
-			this.SetCondition((int)a[8]);
-			this.SetMark((int)a[10]);
-			this.SetRank((int)a[11]);
-			this.SetToken((ulong)((uint)(a[num] << 16 | a[num + 1])));
+			int blockOffset = header.IsDefault() ? PackedRecord.BlockOffsetLong : PackedRecord.BlockOffsetShort;
+			this.SetValue(words[0] << 16 | words[1]);
+			this.SetSequence(words[2]);
+			this.SetRate(words[3]);
+			this.SetOrigin(words[4]);
+			this.SetLevel(words[5] << 16 | words[6]);
+			this.SetStatus((short)words[7]);
+			this.SetCondition(words[8]);
+			this.SetDigits(words[10]);
+			this.SetUnit(words[11]);
+			this.SetToken((uint)(words[blockOffset] << 16 | words[blockOffset + 1]));
 			for (int i = 0; i < PackedRecord.EntryCount; i++)
 			{
-				this.GetEntries()[i] = (long)((ulong)(a[num + 2 + i * 2] << 16 | a[num + 3 + i * 2]));
+				this.GetEntries()[i] = words[blockOffset + 2 + i * 2] << 16 | words[blockOffset + 3 + i * 2];
 			}
-			this.SetChecksum((uint)(a[num + 82] << 16 | a[num + 83]));
-			this.SetTimestamp((long)a[num + 84] << 48 | (long)a[num + 85] << 32 | (long)a[num + 86] << 16 | (long)((ulong)a[num + 87]));
+			this.SetChecksum((uint)(words[blockOffset + 82] << 16 | words[blockOffset + 83]));
+			this.SetAccumulation((long)words[blockOffset + 84] << 48 | (long)words[blockOffset + 85] << 32 | (long)words[blockOffset + 86] << 16 | words[blockOffset + 87]);
 		}
 
 		public string FormatHalfStatus()
@@ -179,7 +179,7 @@ namespace BinaryRecords
 
 		public string FormatConditionBits()
 		{
-			return ThreadSafeControls.FormatFixedPoint((long)(this.GetCondition() & 32767), 2);
+			return ThreadSafeControls.FormatFixedPoint(this.GetCondition() & 32767, 2);
 		}
 
 		public bool IsActive()
@@ -187,19 +187,19 @@ namespace BinaryRecords
 			return (this.GetCondition() & 32768) == 0;
 		}
 
-		public static int GetLabelIndex(SaveHeader a)
+		public static int GetLabelIndex(SaveHeader header)
 		{
-			if (a != null)
+			if (header != null)
 			{
-				if (a.GetMode() == SaveHeader.ModeNone && (a.GetKind() == SaveHeader.KindZero || a.GetKind() == SaveHeader.KindOne))
+				if (header.GetMode() == SaveHeader.ModeNone && (header.GetKind() == SaveHeader.KindZero || header.GetKind() == SaveHeader.KindOne))
 				{
 					return PackedRecord.ResultNone;
 				}
-				if (a.GetMode() == SaveHeader.ModeNone && a.GetKind() == SaveHeader.KindTen)
+				if (header.GetMode() == SaveHeader.ModeNone && header.GetKind() == SaveHeader.KindTen)
 				{
 					return PackedRecord.ResultFirst;
 				}
-				if (a.GetMode() == SaveHeader.ModeNone && a.GetKind() == SaveHeader.KindHundred)
+				if (header.GetMode() == SaveHeader.ModeNone && header.GetKind() == SaveHeader.KindHundred)
 				{
 					return PackedRecord.ResultSecond;
 				}
@@ -207,49 +207,49 @@ namespace BinaryRecords
 			return 0;
 		}
 
-		public static string GetLabel(SaveHeader a, int b, int m, string o, string s)
+		public static string GetLabel(SaveHeader header, int unit, int digits, string deviceCode, string configUnit)
 		{
-			if (a != null)
+			if (header != null)
 			{
-				if (a.GetMode() == SaveHeader.ModeNone && (a.GetKind() == SaveHeader.KindZero || a.GetKind() == SaveHeader.KindOne))
+				if (header.GetMode() == SaveHeader.ModeNone && (header.GetKind() == SaveHeader.KindZero || header.GetKind() == SaveHeader.KindOne))
 				{
-					return PackedRecord.LabelTable[PackedRecord.GetLabelIndex(a)][b];
+					return PackedRecord.LabelTable[PackedRecord.GetLabelIndex(header)][unit];
 				}
-				if (a.GetMode() == SaveHeader.ModeNone && a.GetKind() == SaveHeader.KindTen)
+				if (header.GetMode() == SaveHeader.ModeNone && header.GetKind() == SaveHeader.KindTen)
 				{
-					return PackedRecord.LabelTable[PackedRecord.GetLabelIndex(a)][b];
+					return PackedRecord.LabelTable[PackedRecord.GetLabelIndex(header)][unit];
 				}
-				if (a.GetMode() == SaveHeader.ModeNone && a.GetKind() == SaveHeader.KindHundred)
+				if (header.GetMode() == SaveHeader.ModeNone && header.GetKind() == SaveHeader.KindHundred)
 				{
-					return ThreadSafeControls.FormatFixedPoint(1L, m) + PackedRecord.ResolveValue(a, b, o, s);
+					return ThreadSafeControls.FormatFixedPoint(1L, digits) + PackedRecord.ResolveUnit(header, unit, deviceCode, configUnit);
 				}
 			}
 			return "";
 		}
 
-		public static string ResolveValue(SaveHeader a, int b, string m, string o)
+		public static string ResolveUnit(SaveHeader header, int unit, string deviceCode, string configUnit)
 		{
-			if (a != null)
+			if (header != null)
 			{
-				if (!string.IsNullOrWhiteSpace(o))
+				if (!string.IsNullOrWhiteSpace(configUnit))
 				{
-					return o;
+					return configUnit;
 				}
-				if (a.GetMode() == SaveHeader.ModeNone && (a.GetKind() == SaveHeader.KindZero || a.GetKind() == SaveHeader.KindOne))
+				if (header.GetMode() == SaveHeader.ModeNone && (header.GetKind() == SaveHeader.KindZero || header.GetKind() == SaveHeader.KindOne))
 				{
-					return PackedRecord.FallbackTable[PackedRecord.GetLabelIndex(a)][b];
+					return PackedRecord.FallbackTable[PackedRecord.GetLabelIndex(header)][unit];
 				}
-				if (a.GetMode() == SaveHeader.ModeNone && a.GetKind() == SaveHeader.KindTen)
+				if (header.GetMode() == SaveHeader.ModeNone && header.GetKind() == SaveHeader.KindTen)
 				{
-					return PackedRecord.FallbackTable[PackedRecord.GetLabelIndex(a)][b];
+					return PackedRecord.FallbackTable[PackedRecord.GetLabelIndex(header)][unit];
 				}
-				if (a.GetMode() == SaveHeader.ModeNone && a.GetKind() == SaveHeader.KindHundred)
+				if (header.GetMode() == SaveHeader.ModeNone && header.GetKind() == SaveHeader.KindHundred)
 				{
-					if (b == 1)
+					if (unit == 1)
 					{
-						return m;
+						return deviceCode;
 					}
-					return PackedRecord.FallbackTable[PackedRecord.GetLabelIndex(a)][b];
+					return PackedRecord.FallbackTable[PackedRecord.GetLabelIndex(header)][unit];
 				}
 			}
 			return "";
@@ -264,9 +264,9 @@ namespace BinaryRecords
 
 		static PackedRecord()
 		{
-			PackedRecord.EmptyWord = 0;
-			PackedRecord.ThresholdA = 98;
-			PackedRecord.ThresholdB = 108;
+			PackedRecord.RecordAddress = 0;
+			PackedRecord.WordCountShort = 98;
+			PackedRecord.WordCountLong = 108;
 			PackedRecord.BlockOffsetShort = 10;
 			PackedRecord.BlockOffsetLong = 20;
 			PackedRecord.EntryCount = 40;
@@ -398,26 +398,26 @@ namespace BinaryRecords
 				PackedRecord.GroupFourLabels,
 				PackedRecord.FifthGroupLabels
 			};
-			PackedRecord.HeadingNames = new string[]
+			PackedRecord.HourUnitNames = new string[]
 			{
 				KeyLookup.Get(5624),
 				KeyLookup.Get(5630),
 				KeyLookup.Get(5638)
 			};
-			PackedRecord.FooterNames = new string[]
+			PackedRecord.SecondUnitNames = new string[]
 			{
 				KeyLookup.Get(5646),
 				KeyLookup.Get(5654),
 				KeyLookup.Get(5664)
 			};
-			PackedRecord.NoLimit = 2147483647;
+			PackedRecord.OverRange = 2147483647;
 		}
 
-		private long identifier;
+		private long value;
 
 		private int sequence;
 
-		private int version;
+		private int rate;
 
 		private int origin;
 
@@ -431,19 +431,19 @@ namespace BinaryRecords
 
 		private long[] entries;
 
-		private int mark;
+		private int digits;
 
-		private int rank;
+		private int unit;
 
 		private uint checksum;
 
-		private long timestamp;
+		private long accumulation;
 
-		public static readonly ushort EmptyWord;
+		public static readonly ushort RecordAddress;
 
-		public static readonly int ThresholdA;
+		public static readonly int WordCountShort;
 
-		public static readonly int ThresholdB;
+		public static readonly int WordCountLong;
 
 		public static readonly int BlockOffsetShort;
 
@@ -489,10 +489,10 @@ namespace BinaryRecords
 
 		public static readonly string[][] FallbackTable;
 
-		public static readonly string[] HeadingNames;
+		public static readonly string[] HourUnitNames;
 
-		public static readonly string[] FooterNames;
+		public static readonly string[] SecondUnitNames;
 
-		public static readonly int NoLimit;
+		public static readonly int OverRange;
 	}
 }

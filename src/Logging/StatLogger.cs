@@ -27,7 +27,7 @@ namespace Logging
 
 		private int rate;
 
-		private int errorCount;
+		private int origin;
 
 		private int batchSize;
 
@@ -55,7 +55,7 @@ namespace Logging
 
 		private SaveHeader header;
 
-		private string headerLabel;
+		private string deviceCode;
 
 		[MethodImpl(MethodImplOptions.NoInlining)]
 		public DateTime GetStartTime()
@@ -120,15 +120,15 @@ namespace Logging
 		}
 
 		[MethodImpl(MethodImplOptions.NoInlining)]
-		public int GetErrorCount()
+		public int GetOrigin()
 		{
-			return errorCount;
+			return origin;
 		}
 
 		[MethodImpl(MethodImplOptions.NoInlining)]
-		public void SetErrorCount(int a)
+		public void SetOrigin(int a)
 		{
-			errorCount = a;
+			origin = a;
 		}
 
 		[MethodImpl(MethodImplOptions.NoInlining)]
@@ -225,7 +225,7 @@ namespace Logging
 			Unit = 0;
 			SetDigits(0);
 			SetRate(0);
-			SetErrorCount(0);
+			SetOrigin(0);
 			SetBatchSize(1);
 			SetThrottleLimit(0);
 			SetCustomEncoding(a: true);
@@ -239,7 +239,7 @@ namespace Logging
 		{
 			SetCustomEncoding(IsCustomEncoding());
 			header = a;
-			headerLabel = b;
+			deviceCode = b;
 			writer = new StreamWriter(GetFilePath(), append: false, IsCustomEncoding() ? Encoding.GetEncoding(KeyLookup.Get(1428)) : Encoding.UTF8);
 			writerThread = new Thread(WriterLoop);
 			writerThread.Start();

@@ -6,7 +6,7 @@ namespace SaveData
 {
     class SaveHeader : ICloneable
     {
-        public static readonly ushort MaxBufferSize = 8192;
+        public static readonly ushort HeaderAddress = 8192;
 
         public static readonly int WordCount = 50;
 

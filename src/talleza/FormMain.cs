@@ -34,7 +34,7 @@ namespace talleza
 
         //version
         private string cardVersion;
-        private string configVersion;
+        private string configUnit;
 
         //state
         private bool isPaused;
@@ -168,7 +168,7 @@ namespace talleza
         public FormMain()
         {
             cardVersion = "";
-            configVersion = "";
+            configUnit = "";
             rateResetPending = true;
             rateStartTime = DateTime.Now;
 
@@ -212,7 +212,7 @@ namespace talleza
                 {
                     JObject info = JObject.Parse(File.ReadAllText(KeyLookup.Get(224)));
                     cardVersion = info.GetValue(KeyLookup.Get(244)).ToString();
-                    configVersion = info.GetValue(KeyLookup.Get(258)).ToString();
+                    configUnit = info.GetValue(KeyLookup.Get(258)).ToString();
                 }
             }
             catch
@@ -309,7 +309,7 @@ namespace talleza
                     {
                         SetReadValue();
                         ThreadSafeControls.SafeSleep(5);
-                        ushort[] headerWords = ModbusSerialService.ReadInputRegisters(SaveHeader.MaxBufferSize, (ushort)SaveHeader.WordCount);
+                        ushort[] headerWords = ModbusSerialService.ReadInputRegisters(SaveHeader.HeaderAddress, (ushort)SaveHeader.WordCount);
                         if (headerWords != null && headerWords.Length == SaveHeader.WordCount)
                         {
                             deviceHeader = new SaveHeader();
@@ -318,8 +318,8 @@ namespace talleza
                     }
                     else
                     {
-                        int expectedLength = deviceHeader.IsDefault() ? PackedRecord.ThresholdB : PackedRecord.ThresholdA;
-                        ushort[] data = ModbusSerialService.ReadInputRegisters(PackedRecord.EmptyWord, (ushort)expectedLength);
+                        int expectedLength = deviceHeader.IsDefault() ? PackedRecord.WordCountLong : PackedRecord.WordCountShort;
+                        ushort[] data = ModbusSerialService.ReadInputRegisters(PackedRecord.RecordAddress, (ushort)expectedLength);
                         if (data == null)
                         {
                             cacheReadValueFail++;
@@ -340,17 +340,17 @@ namespace talleza
                             currentRecord = new PackedRecord();
                             currentRecord.Parse(data, deviceHeader);
 
-                            int cardUnit = deviceHeader.IsDefault() ? currentRecord.GetRank() : currentRecord.GetSequence();
-                            int cardDigits = deviceHeader.IsDefault() ? currentRecord.GetMark() : currentRecord.GetSequence();
+                            int cardUnit = deviceHeader.IsDefault() ? currentRecord.GetUnit() : currentRecord.GetSequence();
+                            int cardDigits = deviceHeader.IsDefault() ? currentRecord.GetDigits() : currentRecord.GetSequence();
 
-                            if (sampleRate != currentRecord.GetVersion() || unitIndex != cardUnit || digitsIndex != cardDigits ||
+                            if (sampleRate != currentRecord.GetRate() || unitIndex != cardUnit || digitsIndex != cardDigits ||
                                 originValue != currentRecord.GetOrigin() || !conditionText.Equals(currentRecord.FormatConditionBits()))
                             {
                                 if (isRecording)
                                     StopRecording();
 
                                 sampleArray.Clear();
-                                sampleRate = currentRecord.GetVersion();
+                                sampleRate = currentRecord.GetRate();
                                 unitIndex = cardUnit;
                                 digitsIndex = cardDigits;
                                 originValue = currentRecord.GetOrigin();
@@ -381,7 +381,7 @@ namespace talleza
                                 {
                                     statusLabelRate.Text = sampleRate.ToString();
                                     statusLabelOrigin.Text = originValue.ToString();
-                                    statusLabelSpec.Text = PackedRecord.GetLabel(deviceHeader, unitIndex, digitsIndex, deviceCode, configVersion);
+                                    statusLabelSpec.Text = PackedRecord.GetLabel(deviceHeader, unitIndex, digitsIndex, deviceCode, configUnit);
                                     statusLabelCondition.Text = conditionText + (currentRecord.IsActive()
                                                                      ? KeyLookup.Get(296)
                                                                      : KeyLookup.Get(288));
@@ -392,7 +392,7 @@ namespace talleza
                             }
 
                             //read newest
-                            if (currentRecord.GetIdentifier() == PackedRecord.NoLimit)
+                            if (currentRecord.GetValue() == PackedRecord.OverRange)
                             {
                                 sampleArray.Clear();
                                 sampleGroupFront = 0;
@@ -421,7 +421,7 @@ namespace talleza
                                 }
                                 else
                                 {
-                                    SetSampleData(currentRecord.GetIdentifier());
+                                    SetSampleData(currentRecord.GetValue());
                                 }
 
                                 sampleGroupFront = currentRecord.GetToken();
@@ -568,7 +568,7 @@ namespace talleza
                 for (var i = start; i < Math.Min(end, FmChart.Series[KeyLookup.Get(310)].Points.Count); i++)
                     pointCount.Add((long)FmChart.Series[KeyLookup.Get(310)].Points[i].YValues[0]);
 
-                if (cloneData != null && cloneData.GetIdentifier() == PackedRecord.NoLimit)
+                if (cloneData != null && cloneData.GetValue() == PackedRecord.OverRange)
                 {
                     ThreadSafeControls.SetControlText(textBoxValue, KeyLookup.Get(322));
                     ThreadSafeControls.SetControlText(labelStatusText, statusText + KeyLookup.Get(342));
@@ -610,7 +610,7 @@ namespace talleza
 
                     //Compute
                     int exponent = cloneData.GetSequence() == PackedRecord.KindTwo ? 7 : 8;
-                    var doubleFlux = (double)cloneData.GetTimestamp() * (double)cloneSettings.GetCoefficient() / cloneData.GetVersion() * Math.Pow(10, -exponent);
+                    var doubleFlux = (double)cloneData.GetAccumulation() * (double)cloneSettings.GetCoefficient() / cloneData.GetRate() * Math.Pow(10, -exponent);
 
                     doubleFlux = radioPerHour.Checked ? doubleFlux : doubleFlux / 3600;
 
@@ -627,7 +627,7 @@ namespace talleza
                     var valueString = FormatNumber(doubleFlux, 8);
 
                     ThreadSafeControls.SetControlText(textBoxFlowRate, valueString);
-                    ThreadSafeControls.SetControlText(labelRateUnit, radioPerHour.Checked ? PackedRecord.HeadingNames[rankIndex] : PackedRecord.FooterNames[rankIndex]);
+                    ThreadSafeControls.SetControlText(labelRateUnit, radioPerHour.Checked ? PackedRecord.HourUnitNames[rankIndex] : PackedRecord.SecondUnitNames[rankIndex]);
                     ThreadSafeControls.SetControlText(labelRateTime, DateTime.MinValue.Equals(rateStartTime)
                         ? KeyLookup.Get(348)
                         : FormatElapsedTime(rateStartTime));
@@ -648,7 +648,7 @@ namespace talleza
         private string FormatValueWithUnit(long value, int unit, int digits)
         {
             return ThreadSafeControls.FormatFixedPoint(value, PackedRecord.SizeTable[PackedRecord.GetLabelIndex(deviceHeader)][digits]) +
-                   PackedRecord.ResolveValue(deviceHeader, unitIndex, deviceCode, configVersion);
+                   PackedRecord.ResolveUnit(deviceHeader, unitIndex, deviceCode, configUnit);
         }
 
         private ulong GetCircleDistance(ulong token)
@@ -1155,7 +1155,7 @@ namespace talleza
 
                         recorder = new StatLogger();
                         recorder.SetFilePath(recordFilePath);
-                        recorder.SetErrorCount(originValue);
+                        recorder.SetOrigin(originValue);
                         recorder.SetDigits(digitsIndex);
                         recorder.SetRate(sampleRate);
                         recorder.Unit = unitIndex;
@@ -1163,7 +1163,7 @@ namespace talleza
                         recorder.SetThrottleEnabled(DeviceSettings.SampleSpan);
                         recorder.SetThrottleLimit(DeviceSettings.SampleSpanSecond);
                         recorder.SetCustomEncoding(DeviceSettings.IsGbk);
-                        recorder.Open(deviceHeader, deviceCode, configVersion);
+                        recorder.Open(deviceHeader, deviceCode, configUnit);
 
                         labelRecordTime.Text = KeyLookup.Get(348);
                         ClearChartPoint(FmChart);

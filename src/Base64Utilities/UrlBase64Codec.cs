@@ -4,61 +4,57 @@ namespace Base64Utilities
 {
     class UrlBase64Codec
     {
-        [System.Runtime.CompilerServices.MethodImpl(System.Runtime.CompilerServices.MethodImplOptions.NoInlining)]
         public static String EncodeUrlBase64(String a)
         {
             try
             {
                 return System.Convert.ToBase64String(System.Text.Encoding.UTF8.GetBytes(a)).Replace(SettingKeys.KeyLookup.Get(0), SettingKeys.KeyLookup.Get(6)).Replace(SettingKeys.KeyLookup.Get(12), SettingKeys.KeyLookup.Get(18));
             }
-            catch (Exception Exception)
+            catch (Exception exception)
             {
-                System.Console.WriteLine(Exception.Message);
+                System.Console.WriteLine(exception.Message);
                 return null;
             }
         }
 
 
-        [System.Runtime.CompilerServices.MethodImpl(System.Runtime.CompilerServices.MethodImplOptions.NoInlining)]
         public static String DecodeUrlBase64(String a)
         {
             try
             {
                 return System.Text.Encoding.UTF8.GetString(System.Convert.FromBase64String(a.Replace(SettingKeys.KeyLookup.Get(6), SettingKeys.KeyLookup.Get(0)).Replace(SettingKeys.KeyLookup.Get(18), SettingKeys.KeyLookup.Get(12))));
             }
-            catch (Exception Exception)
+            catch (Exception exception)
             {
-                System.Console.WriteLine(Exception.Message);
+                System.Console.WriteLine(exception.Message);
                 return null;
             }
         }
 
 
-        [System.Runtime.CompilerServices.MethodImpl(System.Runtime.CompilerServices.MethodImplOptions.NoInlining)]
         public static String EncodeBytesUrlBase64(byte[] a)
         {
             try
             {
                 return System.Convert.ToBase64String(a).Replace(SettingKeys.KeyLookup.Get(0), SettingKeys.KeyLookup.Get(6)).Replace(SettingKeys.KeyLookup.Get(12), SettingKeys.KeyLookup.Get(18));
             }
-            catch (Exception Exception)
+            catch (Exception exception)
             {
-                System.Console.WriteLine(Exception.Message);
+                System.Console.WriteLine(exception.Message);
                 return null;
             }
         }
 
 
-        [System.Runtime.CompilerServices.MethodImpl(System.Runtime.CompilerServices.MethodImplOptions.NoInlining)]
         public static byte[] DecodeUrlBase64ToBytes(String a)
         {
             try
             {
                 return System.Convert.FromBase64String(a.Replace(SettingKeys.KeyLookup.Get(6), SettingKeys.KeyLookup.Get(0)).Replace(SettingKeys.KeyLookup.Get(18), SettingKeys.KeyLookup.Get(12)));
             }
-            catch (Exception Exception)
+            catch (Exception exception)
             {
-                System.Console.WriteLine(Exception.Message);
+                System.Console.WriteLine(exception.Message);
                 return null;
             }
         }

@@ -174,7 +174,7 @@ namespace BinaryRecords
 
 		public string FormatHalfStatus()
 		{
-			return string.Format(KeyLookup.Get(5176), Math.Round((double)this.GetStatus() / 2.0, 1, MidpointRounding.AwayFromZero));
+			return string.Format(KeyLookup.Get(5176), Math.Round(this.GetStatus() / 2.0, 1, MidpointRounding.AwayFromZero));
 		}
 
 		public string FormatConditionBits()

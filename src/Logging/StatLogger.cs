@@ -4,7 +4,6 @@ using System.Collections.Generic;
 using System.Diagnostics;
 using System.IO;
 using System.Linq;
-using System.Runtime.CompilerServices;
 using System.Text;
 using System.Threading;
 using System.Windows.Forms;
@@ -57,25 +56,21 @@ namespace Logging
 
 		private string deviceCode;
 
-		[MethodImpl(MethodImplOptions.NoInlining)]
 		public DateTime GetStartTime()
 		{
 			return startTime;
 		}
 
-		[MethodImpl(MethodImplOptions.NoInlining)]
 		public void SetStartTime(DateTime a)
 		{
 			startTime = a;
 		}
 
-		[MethodImpl(MethodImplOptions.NoInlining)]
 		public DateTime GetReportTime()
 		{
 			return reportTime;
 		}
 
-		[MethodImpl(MethodImplOptions.NoInlining)]
 		public void SetReportTime(DateTime a)
 		{
 			reportTime = a;
@@ -83,139 +78,116 @@ namespace Logging
 
 		public int Unit
 		{
-			[MethodImpl(MethodImplOptions.NoInlining)]
 			get
 			{
 				return unitIndex;
 			}
-			[MethodImpl(MethodImplOptions.NoInlining)]
 			set
 			{
 				unitIndex = value;
 			}
 		}
 
-		[MethodImpl(MethodImplOptions.NoInlining)]
 		public int GetDigits()
 		{
 			return digits;
 		}
 
-		[MethodImpl(MethodImplOptions.NoInlining)]
 		public void SetDigits(int a)
 		{
 			digits = a;
 		}
 
-		[MethodImpl(MethodImplOptions.NoInlining)]
 		public int GetRate()
 		{
 			return rate;
 		}
 
-		[MethodImpl(MethodImplOptions.NoInlining)]
 		public void SetRate(int a)
 		{
 			rate = a;
 		}
 
-		[MethodImpl(MethodImplOptions.NoInlining)]
 		public int GetOrigin()
 		{
 			return origin;
 		}
 
-		[MethodImpl(MethodImplOptions.NoInlining)]
 		public void SetOrigin(int a)
 		{
 			origin = a;
 		}
 
-		[MethodImpl(MethodImplOptions.NoInlining)]
 		public int GetBatchSize()
 		{
 			return batchSize;
 		}
 
-		[MethodImpl(MethodImplOptions.NoInlining)]
 		public void SetBatchSize(int a)
 		{
 			batchSize = a;
 		}
 
-		[MethodImpl(MethodImplOptions.NoInlining)]
 		public bool IsThrottleEnabled()
 		{
 			return throttleEnabled;
 		}
 
-		[MethodImpl(MethodImplOptions.NoInlining)]
 		public void SetThrottleEnabled(bool a)
 		{
 			throttleEnabled = a;
 		}
 
-		[MethodImpl(MethodImplOptions.NoInlining)]
 		public int GetThrottleLimit()
 		{
 			return throttleLimit;
 		}
 
-		[MethodImpl(MethodImplOptions.NoInlining)]
 		public void SetThrottleLimit(int a)
 		{
 			throttleLimit = a;
 		}
 
-		[MethodImpl(MethodImplOptions.NoInlining)]
 		public DateTime GetLastEmitTime()
 		{
 			return lastEmitTime;
 		}
 
-		[MethodImpl(MethodImplOptions.NoInlining)]
 		public void SetLastEmitTime(DateTime a)
 		{
 			lastEmitTime = a;
 		}
 
-		[MethodImpl(MethodImplOptions.NoInlining)]
 		public string GetFilePath()
 		{
 			return filePath;
 		}
 
-		[MethodImpl(MethodImplOptions.NoInlining)]
 		public void SetFilePath(string a)
 		{
 			filePath = a;
 		}
 
-		[MethodImpl(MethodImplOptions.NoInlining)]
 		public bool IsStopRequested()
 		{
 			return stopRequested;
 		}
 
-		[MethodImpl(MethodImplOptions.NoInlining)]
 		public void SetStopRequested(bool a)
 		{
 			stopRequested = a;
 		}
 
-		[MethodImpl(MethodImplOptions.NoInlining)]
 		public bool IsCustomEncoding()
 		{
 			return customEncoding;
 		}
 
-		[MethodImpl(MethodImplOptions.NoInlining)]
 		public void SetCustomEncoding(bool a)
 		{
 			customEncoding = a;
 		}
 
-		[MethodImpl(MethodImplOptions.NoInlining)]
 		public StatLogger()
 		{
 			SetStopRequested(a: false);
@@ -234,7 +206,6 @@ namespace Logging
 			pendingLines = new LinkedList<string>();
 		}
 
-		[MethodImpl(MethodImplOptions.NoInlining)]
 		public void Open(SaveHeader a, string b, string m)
 		{
 			SetCustomEncoding(IsCustomEncoding());
@@ -252,7 +223,6 @@ namespace Logging
 			EnqueueLine(KeyLookup.Get(6148));
 		}
 
-		[MethodImpl(MethodImplOptions.NoInlining)]
 		public void WriterLoop()
 		{
 			while (!IsStopRequested())
@@ -280,7 +250,6 @@ namespace Logging
 			}
 		}
 
-		[MethodImpl(MethodImplOptions.NoInlining)]
 		public void WriteSummary()
 		{
 			Monitor.Enter(pendingLines);
@@ -305,9 +274,9 @@ namespace Logging
 				writer.WriteLine(KeyLookup.Get(6234) + FormatValue(MathNet.Numerics.Statistics.Statistics.Maximum(m), PackedRecord.SizeTable[PackedRecord.GetLabelIndex(header)][GetDigits()] + 2));
 				writer.WriteLine(KeyLookup.Get(6246) + FormatValue(MathNet.Numerics.Statistics.Statistics.StandardDeviation(m), PackedRecord.SizeTable[PackedRecord.GetLabelIndex(header)][GetDigits()] + 2));
 			}
-			catch (Exception value)
+			catch (Exception exception)
 			{
-				Console.WriteLine(value.StackTrace);
+				Console.WriteLine(exception.StackTrace);
 			}
 			finally
 			{
@@ -329,7 +298,6 @@ namespace Logging
 			SetStopRequested(a: true);
 		}
 
-		[MethodImpl(MethodImplOptions.NoInlining)]
 		public void RecordSample(long a, string b)
 		{
 			try
@@ -347,7 +315,7 @@ namespace Logging
 					}
 					else
 					{
-						double num = 1000.0 / (double)GetRate();
+						double num = 1000.0 / GetRate();
 						if ((DateTime.Now - GetLastEmitTime()).TotalMilliseconds > num * 1.5)
 						{
 							SetLastEmitTime(GetLastEmitTime().AddMilliseconds(num));
@@ -370,7 +338,6 @@ namespace Logging
 			}
 		}
 
-		[MethodImpl(MethodImplOptions.NoInlining)]
 		public void EnqueueLine(string a)
 		{
 			try
@@ -390,19 +357,16 @@ namespace Logging
 			}
 		}
 
-		[MethodImpl(MethodImplOptions.NoInlining)]
 		private string FormatSample(long a, int b)
 		{
 			return ThreadSafeControls.FormatFixedPoint(a, PackedRecord.SizeTable[PackedRecord.GetLabelIndex(header)][b]);
 		}
 
-		[MethodImpl(MethodImplOptions.NoInlining)]
 		private string FormatValue(double a, int b)
 		{
 			return a.ToString(KeyLookup.Get(378) + KeyLookup.Get(24).PadLeft(b, '0') + KeyLookup.Get(388) + KeyLookup.Get(24).PadLeft(b, '0'));
 		}
 
-		[MethodImpl(MethodImplOptions.NoInlining)]
 		private double ToScaled(long a)
 		{
 			return Convert.ToDouble(a) / Math.Pow(10.0, PackedRecord.SizeTable[PackedRecord.GetLabelIndex(header)][GetDigits()]);

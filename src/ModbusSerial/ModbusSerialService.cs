@@ -8,7 +8,6 @@ namespace ModbusSerial
         private static SerialPort serialPort;
         private static ModbusSerialMaster modbusMaster;
 
-        [System.Runtime.CompilerServices.MethodImpl(System.Runtime.CompilerServices.MethodImplOptions.NoInlining)]
         public static SerialPort GetSerialPort()
         {
             if (serialPort == null)
@@ -18,7 +17,6 @@ namespace ModbusSerial
             return serialPort;
         }
 
-        [System.Runtime.CompilerServices.MethodImpl(System.Runtime.CompilerServices.MethodImplOptions.NoInlining)]
         public static string[] GetAvailablePorts()
         {
             string[] ports = SerialPort.GetPortNames();
@@ -26,7 +24,6 @@ namespace ModbusSerial
             return ports;
         }
 
-        [System.Runtime.CompilerServices.MethodImpl(System.Runtime.CompilerServices.MethodImplOptions.NoInlining)]
         public static ModbusSerialMaster GetModbusMaster()
         {
             if (modbusMaster == null)
@@ -40,13 +37,11 @@ namespace ModbusSerial
             return modbusMaster;
         }
 
-        [System.Runtime.CompilerServices.MethodImpl(System.Runtime.CompilerServices.MethodImplOptions.NoInlining)]
         public static bool IsPortOpen()
         {
             return GetSerialPort().IsOpen;
         }
 
-        [System.Runtime.CompilerServices.MethodImpl(System.Runtime.CompilerServices.MethodImplOptions.NoInlining)]
         public static bool OpenPort()
         {
             try
@@ -66,7 +61,6 @@ namespace ModbusSerial
         }
 
 
-        [System.Runtime.CompilerServices.MethodImpl(System.Runtime.CompilerServices.MethodImplOptions.NoInlining)]
         private static Parity ToParity(int a)
         {
             Parity parity;
@@ -88,13 +82,11 @@ namespace ModbusSerial
             return parity;
         }
 
-        [System.Runtime.CompilerServices.MethodImpl(System.Runtime.CompilerServices.MethodImplOptions.NoInlining)]
         public static void ClosePort()
         {
             GetSerialPort().Close();
         }
 
-        [System.Runtime.CompilerServices.MethodImpl(System.Runtime.CompilerServices.MethodImplOptions.NoInlining)]
         public static ushort[] ReadInputRegisters(ushort a, ushort b)
         {
             try
@@ -102,28 +94,26 @@ namespace ModbusSerial
                 return GetModbusMaster().ReadInputRegisters(DeviceConfig.DeviceSettings.Addr, a, b);
 
             }
-            catch (System.Exception Exception)
+            catch (System.Exception exception)
             {
-                System.Console.WriteLine(Exception.Message);
+                System.Console.WriteLine(exception.Message);
             }
             return null;
         }
 
-        [System.Runtime.CompilerServices.MethodImpl(System.Runtime.CompilerServices.MethodImplOptions.NoInlining)]
         public static ushort[] ReadHoldingRegisters(ushort a, ushort b)
         {
             try
             {
                 return GetModbusMaster().ReadHoldingRegisters(DeviceConfig.DeviceSettings.Addr, a, b);
             }
-            catch (System.Exception Exception)
+            catch (System.Exception exception)
             {
-                System.Console.WriteLine(Exception.Message);
+                System.Console.WriteLine(exception.Message);
             }
             return null;
         }
 
-        [System.Runtime.CompilerServices.MethodImpl(System.Runtime.CompilerServices.MethodImplOptions.NoInlining)]
         public static bool WriteHoldingRegisters(ushort a, ushort[] b)
         {
             try
@@ -131,9 +121,9 @@ namespace ModbusSerial
                 GetModbusMaster().WriteMultipleRegisters(DeviceConfig.DeviceSettings.Addr, a, b);
                 return true;
             }
-            catch (System.Exception Exception)
+            catch (System.Exception exception)
             {
-                System.Console.WriteLine(Exception.Message);
+                System.Console.WriteLine(exception.Message);
             }
             return false;
         }

@@ -8,7 +8,6 @@ namespace ThreadSafeUi
 {
     class ThreadSafeControls
     {
-        [System.Runtime.CompilerServices.MethodImpl(System.Runtime.CompilerServices.MethodImplOptions.NoInlining)]
         public static void SetControlText(System.Windows.Forms.Control control, String text)
         {
             try
@@ -21,13 +20,12 @@ namespace ThreadSafeUi
                 {
                     control.Text = text;
                 }
-            }catch(Exception Exception)
+            }catch(Exception)
             {
 
             }   
         }
 
-        [System.Runtime.CompilerServices.MethodImpl(System.Runtime.CompilerServices.MethodImplOptions.NoInlining)]
         public static String GetControlText(System.Windows.Forms.Control control)
         {
             String value = "";
@@ -43,7 +41,7 @@ namespace ThreadSafeUi
                     value = control.Text;
                 }
             }
-            catch (Exception Exception)
+            catch (Exception)
             {
 
             }
@@ -51,7 +49,6 @@ namespace ThreadSafeUi
             return value;
         }
 
-        [System.Runtime.CompilerServices.MethodImpl(System.Runtime.CompilerServices.MethodImplOptions.NoInlining)]
         public static void SetForeColor(System.Windows.Forms.Control control, Color color)
         {
             try
@@ -65,13 +62,12 @@ namespace ThreadSafeUi
                     control.ForeColor = color;
                 }
             }
-            catch (Exception Exception)
+            catch (Exception)
             {
 
             }
         }
 
-        [System.Runtime.CompilerServices.MethodImpl(System.Runtime.CompilerServices.MethodImplOptions.NoInlining)]
         public static void SetSelectedIndex(System.Windows.Forms.ComboBox control, int index)
         {
             try
@@ -85,13 +81,12 @@ namespace ThreadSafeUi
                     control.SelectedIndex = index;
                 }
             }
-            catch (Exception Exception)
+            catch (Exception)
             {
 
             }
         }
 
-        [System.Runtime.CompilerServices.MethodImpl(System.Runtime.CompilerServices.MethodImplOptions.NoInlining)]
         public static int GetSelectedIndex(System.Windows.Forms.ComboBox control)
         {
             int value = -1;
@@ -107,7 +102,7 @@ namespace ThreadSafeUi
                     value = control.SelectedIndex;
                 }
             }
-            catch (Exception Exception)
+            catch (Exception)
             {
 
             }
@@ -115,7 +110,6 @@ namespace ThreadSafeUi
             return value;
         }
  
-        [System.Runtime.CompilerServices.MethodImpl(System.Runtime.CompilerServices.MethodImplOptions.NoInlining)]
         public static void SetSelectedItem(System.Windows.Forms.ComboBox control, string item)
         {
             try
@@ -129,13 +123,12 @@ namespace ThreadSafeUi
                     control.SelectedItem = item;
                 }
             }
-            catch (Exception Exception)
+            catch (Exception)
             {
 
             }
         }
 
-        [System.Runtime.CompilerServices.MethodImpl(System.Runtime.CompilerServices.MethodImplOptions.NoInlining)]
         public static string GetSelectedItem(System.Windows.Forms.ComboBox control)
         {
             object value = "";
@@ -151,7 +144,7 @@ namespace ThreadSafeUi
                     value = control.SelectedItem;
                 }
             }
-            catch (Exception Exception)
+            catch (Exception)
             {
 
             }
@@ -159,7 +152,6 @@ namespace ThreadSafeUi
             return value != null ? value.ToString() : "";
         }
 
-        [System.Runtime.CompilerServices.MethodImpl(System.Runtime.CompilerServices.MethodImplOptions.NoInlining)]
         public static bool GetChecked(System.Windows.Forms.CheckBox control)
         {
             bool value = false;
@@ -175,7 +167,7 @@ namespace ThreadSafeUi
                     value = control.Checked;
                 }
             }
-            catch (Exception Exception)
+            catch (Exception)
             {
 
             }
@@ -184,7 +176,6 @@ namespace ThreadSafeUi
         }
 
 
-        [System.Runtime.CompilerServices.MethodImpl(System.Runtime.CompilerServices.MethodImplOptions.NoInlining)]
         public static void SetVisible(System.Windows.Forms.Control control, bool visible)
         {
             try
@@ -198,14 +189,13 @@ namespace ThreadSafeUi
                     control.Visible = visible;
                 }
             }
-            catch (Exception Exception)
+            catch (Exception)
             {
 
             }
         }
 
 
-        [System.Runtime.CompilerServices.MethodImpl(System.Runtime.CompilerServices.MethodImplOptions.NoInlining)]
         public static void SetEnabled(System.Windows.Forms.Control control, bool enabled)
         {
             try
@@ -219,13 +209,12 @@ namespace ThreadSafeUi
                     control.Enabled = enabled;
                 }
             }
-            catch (Exception Exception)
+            catch (Exception)
             {
 
             }
         }
 
-        [System.Runtime.CompilerServices.MethodImpl(System.Runtime.CompilerServices.MethodImplOptions.NoInlining)]
         public static void SetChecked(System.Windows.Forms.CheckBox control, bool state)
         {
             try
@@ -239,13 +228,12 @@ namespace ThreadSafeUi
                     control.Checked = state;
                 }
             }
-            catch (Exception Exception)
+            catch (Exception)
             {
 
             }
         }
        
-        [System.Runtime.CompilerServices.MethodImpl(System.Runtime.CompilerServices.MethodImplOptions.NoInlining)]
         public static void ShowMessage(System.Windows.Forms.Form window, String text)
         {
             try
@@ -259,14 +247,13 @@ namespace ThreadSafeUi
                     MessageBox.Show(window, text);
                 }
             }
-            catch (Exception Exception)
+            catch (Exception)
             {
 
             }
         }
 
 
-        [System.Runtime.CompilerServices.MethodImpl(System.Runtime.CompilerServices.MethodImplOptions.NoInlining)]
         public static String NormalizeDecimals(String value, int decimals)
         {
             String[] x = { String.Empty, String.Empty };
@@ -297,14 +284,12 @@ namespace ThreadSafeUi
             }
             return x[0] + (decimals > 0 ? "." + x[1] : "");
         }
-        [System.Runtime.CompilerServices.MethodImpl(System.Runtime.CompilerServices.MethodImplOptions.NoInlining)]
         public static int ParseFixedPoint(String value, int decimals)
         {
             return System.Convert.ToInt32(NormalizeDecimals(value, decimals).Replace(".", ""));
         }
 
 
-        [System.Runtime.CompilerServices.MethodImpl(System.Runtime.CompilerServices.MethodImplOptions.NoInlining)]
         public static String FormatFixedPoint(long value, int decimals)
         {
             String negSign = Math.Abs(value) != value ? "-" : "";
@@ -323,7 +308,6 @@ namespace ThreadSafeUi
             }
         }
 
-        [System.Runtime.CompilerServices.MethodImpl(System.Runtime.CompilerServices.MethodImplOptions.NoInlining)]
         public static String GetInstallationId()
         {
             String uuid = talleza.Properties.Settings.Default.Uuid;
@@ -339,7 +323,6 @@ namespace ThreadSafeUi
         }
 
 
-        [System.Runtime.CompilerServices.MethodImpl(System.Runtime.CompilerServices.MethodImplOptions.NoInlining)]
         public static void SafeSleep(int t)
         {
             try
@@ -352,7 +335,6 @@ namespace ThreadSafeUi
             }
             
         }
-        [System.Runtime.CompilerServices.MethodImpl(System.Runtime.CompilerServices.MethodImplOptions.NoInlining)]
         public static bool MatchesPattern(String value)
         {
             return Regex.Matches(value, "^-?[0-9.]{1,20}").Count > 0;

@@ -610,7 +610,7 @@ namespace talleza
 
                     //Compute
                     int exponent = cloneData.GetSequence() == PackedRecord.KindTwo ? 7 : 8;
-                    var doubleFlux = (double)cloneData.GetAccumulation() * (double)cloneSettings.GetCoefficient() / cloneData.GetRate() * Math.Pow(10, -exponent);
+                    var doubleFlux = (double)cloneData.GetAccumulation() * cloneSettings.GetCoefficient() / cloneData.GetRate() * Math.Pow(10, -exponent);
 
                     doubleFlux = radioPerHour.Checked ? doubleFlux : doubleFlux / 3600;
 

@@ -1,4 +1,3 @@
-using System.Runtime.CompilerServices;
 using Newtonsoft.Json.Linq;
 using SettingKeys;
 
@@ -34,27 +33,20 @@ namespace talleza
 
 		public static readonly string softtitle;
 
-		[MethodImpl(MethodImplOptions.NoInlining)]
 		public static JArray GetClosePro()
 		{
 			JArray jArray = new JArray();
-			string[] array = processname.Split(new char[1]
+			foreach (string item in processname.Split('|'))
 			{
-				'|'
-			});
-			foreach (string item in array)
-			{
-				jArray.Add((JToken)item);
+				jArray.Add(item);
 			}
 			return jArray;
 		}
 
-		[MethodImpl(MethodImplOptions.NoInlining)]
 		public SoftInfo()
 		{
 		}
 
-		[MethodImpl(MethodImplOptions.NoInlining)]
 		static SoftInfo()
 		{
 			SOFTENV_ANDROID = 0;

@@ -1,5 +1,5 @@
 #!/usr/bin/env python3
-"""Stand-in for the maker's registration server, on localhost (job 10, FormMain.UploadRegistration).
+"""Stand-in for the maker's registration server, on localhost (FormMain.UploadRegistration).
 
 Usage: python3 stubs/regserver.py [--port 8090]   (binds 127.0.0.1; any POST path is accepted,
 e.g. <upload base URL>/card/register). Standard library only.

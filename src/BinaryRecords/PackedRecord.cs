@@ -273,10 +273,10 @@ namespace BinaryRecords
 			PackedRecord.ResultNone = 0;
 			PackedRecord.ResultFirst = 1;
 			PackedRecord.ResultSecond = 2;
-			PackedRecord.KindZero = 0;
-			PackedRecord.KindOne = 1;
-			PackedRecord.KindTwo = 2;
-			PackedRecord.KindThree = 3;
+			PackedRecord.SequenceZero = 0;
+			PackedRecord.SequenceOne = 1;
+			PackedRecord.SequenceTwo = 2;
+			PackedRecord.SequenceThree = 3;
 			PackedRecord.GroupOneLabels = new string[]
 			{
 				KeyLookup.Get(5194),
@@ -457,13 +457,13 @@ namespace BinaryRecords
 
 		public static readonly int ResultSecond;
 
-		public static readonly int KindZero;
+		public static readonly int SequenceZero;
 
-		public static readonly int KindOne;
+		public static readonly int SequenceOne;
 
-		public static readonly int KindTwo;
+		public static readonly int SequenceTwo;
 
-		public static readonly int KindThree;
+		public static readonly int SequenceThree;
 
 		public static readonly string[] GroupOneLabels;
 

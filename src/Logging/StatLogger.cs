@@ -206,18 +206,18 @@ namespace Logging
 			pendingLines = new LinkedList<string>();
 		}
 
-		public void Open(SaveHeader a, string b, string m)
+		public void Open(SaveHeader deviceHeader, string deviceCode, string configUnit)
 		{
 			SetCustomEncoding(IsCustomEncoding());
-			header = a;
-			deviceCode = b;
+			header = deviceHeader;
+			this.deviceCode = deviceCode;
 			writer = new StreamWriter(GetFilePath(), append: false, IsCustomEncoding() ? Encoding.GetEncoding(KeyLookup.Get(1428)) : Encoding.UTF8);
 			writerThread = new Thread(WriterLoop);
 			writerThread.Start();
 			EnqueueLine(KeyLookup.Get(6038) + GetStartTime().ToString(KeyLookup.Get(6054)) + KeyLookup.Get(6104));
 			EnqueueLine(KeyLookup.Get(6114) + GetReportTime().ToString(KeyLookup.Get(6054)) + KeyLookup.Get(6104));
 			EnqueueLine(KeyLookup.Get(6130) + GetRate() + KeyLookup.Get(6148));
-			EnqueueLine(KeyLookup.Get(6156) + PackedRecord.GetLabel(a, Unit, GetDigits(), b, m) + KeyLookup.Get(6148));
+			EnqueueLine(KeyLookup.Get(6156) + PackedRecord.GetLabel(deviceHeader, Unit, GetDigits(), deviceCode, configUnit) + KeyLookup.Get(6148));
 			EnqueueLine(KeyLookup.Get(6148));
 			EnqueueLine(KeyLookup.Get(6166));
 			EnqueueLine(KeyLookup.Get(6148));
@@ -298,15 +298,15 @@ namespace Logging
 			SetStopRequested(a: true);
 		}
 
-		public void RecordSample(long a, string b)
+		public void RecordSample(long value, string status)
 		{
 			try
 			{
 				Monitor.Enter(samples);
 				try
 				{
-					samples.Add(a);
-					sampleLabels.Add(b);
+					samples.Add(value);
+					sampleLabels.Add(status);
 					string text = "";
 					if (IsThrottleEnabled() && GetThrottleLimit() > 0)
 					{
@@ -326,7 +326,7 @@ namespace Logging
 						}
 						text = GetLastEmitTime().ToString(KeyLookup.Get(6054));
 					}
-					EnqueueLine(samples.Count + KeyLookup.Get(6258) + text + KeyLookup.Get(6266) + b + KeyLookup.Get(6274) + FormatSample(a, GetDigits()) + KeyLookup.Get(6148));
+					EnqueueLine(samples.Count + KeyLookup.Get(6258) + text + KeyLookup.Get(6266) + status + KeyLookup.Get(6274) + FormatSample(value, GetDigits()) + KeyLookup.Get(6148));
 				}
 				finally
 				{
@@ -357,19 +357,19 @@ namespace Logging
 			}
 		}
 
-		private string FormatSample(long a, int b)
+		private string FormatSample(long value, int digits)
 		{
-			return ThreadSafeControls.FormatFixedPoint(a, PackedRecord.SizeTable[PackedRecord.GetLabelIndex(header)][b]);
+			return ThreadSafeControls.FormatFixedPoint(value, PackedRecord.SizeTable[PackedRecord.GetLabelIndex(header)][digits]);
 		}
 
-		private string FormatValue(double a, int b)
+		private string FormatValue(double value, int digits)
 		{
-			return a.ToString(KeyLookup.Get(378) + KeyLookup.Get(24).PadLeft(b, '0') + KeyLookup.Get(388) + KeyLookup.Get(24).PadLeft(b, '0'));
+			return value.ToString(KeyLookup.Get(378) + KeyLookup.Get(24).PadLeft(digits, '0') + KeyLookup.Get(388) + KeyLookup.Get(24).PadLeft(digits, '0'));
 		}
 
-		private double ToScaled(long a)
+		private double ToScaled(long value)
 		{
-			return Convert.ToDouble(a) / Math.Pow(10.0, PackedRecord.SizeTable[PackedRecord.GetLabelIndex(header)][GetDigits()]);
+			return Convert.ToDouble(value) / Math.Pow(10.0, PackedRecord.SizeTable[PackedRecord.GetLabelIndex(header)][GetDigits()]);
 		}
 	}
 }

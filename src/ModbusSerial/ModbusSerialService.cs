@@ -61,10 +61,10 @@ namespace ModbusSerial
         }
 
 
-        private static Parity ToParity(int a)
+        private static Parity ToParity(int index)
         {
             Parity parity;
-            switch (a)
+            switch (index)
             {
                 case 1:
                     parity = Parity.Odd;
@@ -87,11 +87,11 @@ namespace ModbusSerial
             GetSerialPort().Close();
         }
 
-        public static ushort[] ReadInputRegisters(ushort a, ushort b)
+        public static ushort[] ReadInputRegisters(ushort address, ushort count)
         {
             try
             {
-                return GetModbusMaster().ReadInputRegisters(DeviceConfig.DeviceSettings.Addr, a, b);
+                return GetModbusMaster().ReadInputRegisters(DeviceConfig.DeviceSettings.Addr, address, count);
 
             }
             catch (System.Exception exception)
@@ -101,11 +101,11 @@ namespace ModbusSerial
             return null;
         }
 
-        public static ushort[] ReadHoldingRegisters(ushort a, ushort b)
+        public static ushort[] ReadHoldingRegisters(ushort address, ushort count)
         {
             try
             {
-                return GetModbusMaster().ReadHoldingRegisters(DeviceConfig.DeviceSettings.Addr, a, b);
+                return GetModbusMaster().ReadHoldingRegisters(DeviceConfig.DeviceSettings.Addr, address, count);
             }
             catch (System.Exception exception)
             {
@@ -114,11 +114,11 @@ namespace ModbusSerial
             return null;
         }
 
-        public static bool WriteHoldingRegisters(ushort a, ushort[] b)
+        public static bool WriteHoldingRegisters(ushort address, ushort[] values)
         {
             try
             {
-                GetModbusMaster().WriteMultipleRegisters(DeviceConfig.DeviceSettings.Addr, a, b);
+                GetModbusMaster().WriteMultipleRegisters(DeviceConfig.DeviceSettings.Addr, address, values);
                 return true;
             }
             catch (System.Exception exception)

@@ -433,7 +433,7 @@ namespace talleza
                         {
                             rateResetPending = true;
                             rateStartTime = DateTime.MinValue;
-                            ushort settingAddress = currentRecord.GetSequence() == PackedRecord.KindTwo
+                            ushort settingAddress = currentRecord.GetSequence() == PackedRecord.SequenceTwo
                                 ? FlowSettings.SequenceTwoAddress
                                 : FlowSettings.DefaultAddress;
                             ThreadSafeControls.SafeSleep(5);
@@ -596,7 +596,7 @@ namespace talleza
 
                 bool isFlowMode = cloneInfo != null && cloneInfo.GetMode() == SaveHeader.ModeNone &&
                                   cloneInfo.GetKind() == SaveHeader.KindZero && cloneData != null && cloneSettings != null &&
-                                  (cloneData.GetSequence() == PackedRecord.KindTwo || cloneData.GetSequence() == PackedRecord.KindThree);
+                                  (cloneData.GetSequence() == PackedRecord.SequenceTwo || cloneData.GetSequence() == PackedRecord.SequenceThree);
 
                 if (!isFlowMode)
                 {
@@ -609,7 +609,7 @@ namespace talleza
                         rateStartTime = DateTime.Now;
 
                     //Compute
-                    int exponent = cloneData.GetSequence() == PackedRecord.KindTwo ? 7 : 8;
+                    int exponent = cloneData.GetSequence() == PackedRecord.SequenceTwo ? 7 : 8;
                     var doubleFlux = (double)cloneData.GetAccumulation() * cloneSettings.GetCoefficient() / cloneData.GetRate() * Math.Pow(10, -exponent);
 
                     doubleFlux = radioPerHour.Checked ? doubleFlux : doubleFlux / 3600;
@@ -1211,12 +1211,12 @@ namespace talleza
                     len = whole >= 5 ? 10 : whole >= 2 ? 5 : whole >= 1 ? 2 : 1;
                     len *= (long)Math.Pow(10, valueLength);
                     long baseNumber = Convert.ToInt64((max + min) / 2);
-                    bool rank = baseNumber < 0;
+                    bool negative = baseNumber < 0;
                     valueLength = Math.Abs(baseNumber).ToString().Length - 1;
                     whole = (int)(Math.Abs(baseNumber) / Math.Pow(10, valueLength));
                     baseNumber = whole >= 5 ? 10 : whole >= 2 ? 5 : whole >= 1 ? 2 : 1;
                     baseNumber *= (long)Math.Pow(10, valueLength);
-                    baseNumber = rank ? -baseNumber : baseNumber;
+                    baseNumber = negative ? -baseNumber : baseNumber;
                     while (baseNumber <= (max + min) / 2)
                         baseNumber += len;
                     while (baseNumber >= (max + min) / 2)

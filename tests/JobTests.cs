@@ -37,6 +37,7 @@ namespace talleza.Tests
                 Assert.Equal(Color.Red, log.ForeColor);
                 Assert.Equal(KeyLookup.Get(458), Ui.Get<Button>(form, "buttonConnect").Text);
 
+                Ui.Pump(300);  // a read under way on the closed port ends before its descriptor number is reused
                 Ui.Connect(form, "/dev/ttyUSB99");
                 Assert.False(ModbusSerialService.IsPortOpen());
                 Assert.Equal(KeyLookup.Get(502), log.Text);

@@ -10,7 +10,7 @@ using Xunit;
 
 namespace talleza.Tests
 {
-    // One test a job, against the stand-ins that stubs/start-stubs.sh starts.
+    // One test for each thing a user does, against the stand-ins that stubs/start-stubs.sh starts.
     public class JobTests
     {
         [Fact]

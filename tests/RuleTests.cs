@@ -107,6 +107,8 @@ namespace talleza.Tests
         {
             var h = Header(0, 100, (2, 0x8000 | 1234), (6, 1), (7, 2), (8, 3), (9, 4), (10, 5), (11, 6), (49, 7));
             Assert.Equal((65538L, 196612, 327686L, 7), (h.GetOffset(), h.GetTag(), h.GetLength(), h.GetVersion()));
+            var wide = Header(0, 100, (6, 0x8000), (7, 1), (10, 0xFFFF));  // high words above 0x7FFF stay unsigned
+            Assert.Equal((0x80000001L, 0xFFFF0000L), (wide.GetOffset(), wide.GetLength()));
             Assert.Equal("12.34", h.LowBitsText());
             Assert.True(h.IsDefault());
             Assert.False(Header(1, 100).IsDefault());

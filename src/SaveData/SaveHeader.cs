@@ -124,9 +124,9 @@ namespace SaveData
             SetHighBits(info[3]);
             SetSlot(info[4]);
             SetGroup(info[5]);
-            SetOffset((info[6] << 16) | info[7]);
+            SetOffset(((long)info[6] << 16) | info[7]);
             SetTag((info[8] << 16) | info[9]);
-            SetLength((info[10] << 16) | info[11]);
+            SetLength(((long)info[10] << 16) | info[11]);
             SetVersion(info[49]);
         }
 

@@ -73,10 +73,24 @@ namespace talleza.Tests
         }
 
         [Fact]
-        public void Post_ReportsAnErrorWhenRefused()
+        public void Post_ReportsAnErrorWhenRefusedAndATimeoutWhenUnanswered()
         {
             var (cb, _) = Post(null);
             Assert.Equal(("error", KeyLookup.Get(576)), (cb.Call, cb.Value));
+
+            var silent = new TcpListener(IPAddress.Loopback, 0);  // takes the connection and never answers
+            silent.Start();
+            try
+            {
+                cb = new Callback();
+                new PayloadUploader("http://127.0.0.1:" + ((IPEndPoint)silent.LocalEndpoint).Port + "/card/register", new JObject(), cb).Post();
+                Assert.True(Ui.Until(() => cb.Done.WaitOne(0), 10000));
+                Assert.Equal(("error", "Timeout"), (cb.Call, cb.Value));
+            }
+            finally
+            {
+                silent.Stop();
+            }
         }
     }
 }

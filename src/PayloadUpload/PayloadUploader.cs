@@ -113,7 +113,7 @@ namespace PayloadUpload
                         }
                     }
                 }
-                catch(TimeoutException ex)
+                catch(WebException ex) when (ex.Status == WebExceptionStatus.Timeout)
                 {
                     e.Result = new UploadResult((int)Code.RESULT_ERROR, "Timeout");
                 }catch(Exception ex)

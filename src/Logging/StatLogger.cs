@@ -234,8 +234,9 @@ namespace Logging
 					{
 						while (pendingLines.Count > 0)
 						{
-							writer.Write(pendingLines.First());
+							string line = pendingLines.First();
 							pendingLines.RemoveFirst();
+							writer.Write(line);
 						}
 					}
 					finally

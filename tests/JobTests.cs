@@ -56,9 +56,12 @@ namespace talleza.Tests
             Control.CheckForIllegalCrossThreadCalls = true;  // the status strip is set on its own thread
             try
             {
+                Ui.Get<CheckBox>(form, "checkBoxAutoScale").Checked = false;
                 Ui.Connect(form, Ui.CardPort);
                 var chart = Ui.Get<Chart>(form, "FmChart");
                 Assert.True(Ui.Until(() => chart.Series[KeyLookup.Get(310)].Points.Count > 5));
+                Assert.Equal("-100000.00" + BinaryRecords.PackedRecord.FifthGroupLabels[0],  // the Y labels take the card's unit and digits
+                    chart.ChartAreas[KeyLookup.Get(310)].AxisY.CustomLabels[0].Text);
                 Assert.True(Ui.Until(() => Ui.Get<TextBox>(form, "textBoxStdDev").Text != ""));
                 Assert.Equal(KeyLookup.Get(5156), Ui.Get<ToolStripStatusLabel>(form, "statusLabelKind").Text);
                 Assert.Equal("12.34" + KeyLookup.Get(296), Ui.Get<ToolStripStatusLabel>(form, "statusLabelCondition").Text);
@@ -218,6 +221,17 @@ namespace talleza.Tests
                 Assert.StartsWith("1" + KeyLookup.Get(6258), rows[0]);
                 Assert.Contains(KeyLookup.Get(6196) + rows.Count, lines);
                 Assert.StartsWith(KeyLookup.Get(6246), lines.Last());
+
+                File.Delete(path);
+                done = null;
+                Ui.Answer(sample => { Ui.AnswerSave(path); Ui.Get<Button>(sample, "btnOk").PerformClick(); });
+                Ui.Click(form, "buttonRecord");
+                Assert.True(Ui.Get<bool>(form, "isRecording"));
+                Ui.Pump(500);
+                Ui.AnswerMessage(text => done = text);
+                form.Close();     // closing the window while recording finishes the file
+                Assert.Equal(KeyLookup.Get(656), done);
+                Assert.StartsWith(KeyLookup.Get(6246), File.ReadAllLines(path).Last());
             }
             finally
             {
@@ -354,11 +368,23 @@ namespace talleza.Tests
                     pause.Checked = false;
                     Assert.Equal(KeyLookup.Get(code.Length > 3 ? 1482 : 1438), said);
                     if (code.Length <= 3)
-                        Assert.True(Ui.Until(() => Ui.Get<string>(form, "deviceCode").TrimEnd('\0') == code));
+                        Assert.True(Ui.Until(() => Ui.Get<string>(form, "deviceCode") == code));
                 }
+
+                said = null;
+                Properties.Settings.Default.Addr = 9;     // the card does not answer: the write fails
+                Ui.Answer(input =>
+                {
+                    Ui.AnswerMessage(text => said = text);
+                    Ui.Get<TextBox>(input, "textBoxValue").Text = "B7";
+                    Ui.Get<Button>(input, "btnOk").PerformClick();
+                });
+                Ui.Click(form, "buttonSetDeviceCode");
+                Assert.Equal(KeyLookup.Get(1460), said);
             }
             finally
             {
+                Properties.Settings.Default.Reload();
                 Ui.Close(form);
             }
         }

@@ -62,6 +62,7 @@ namespace talleza
         private PackedRecord currentRecord;
         private FlowSettings flowSettings;
         private List<long> sampleArray;
+        private readonly object sampleLock = new object();
         private ulong sampleGroupFront;
         private int unitIndex;
         private int digitsIndex;
@@ -198,7 +199,8 @@ namespace talleza
             originValue = 0;
             statusText = "";
             conditionText = "";
-            sampleArray = new List<long>();
+            lock (sampleLock)
+                sampleArray = new List<long>();
             isReadOk = false;
             isDecimated = true;
             deviceHeader = null;
@@ -287,7 +289,7 @@ namespace talleza
                 return;
 
             if (ModbusSerialService.IsPortOpen() && autoScaleEnabled && !isPaused)
-                AutoScaleAxisY();
+                FmChart.Invoke(new Action(() => { AutoScaleAxisY(); }));
 
             timerAutoScale.Start();
         }
@@ -349,7 +351,8 @@ namespace talleza
                                 if (isRecording)
                                     StopRecording();
 
-                                sampleArray.Clear();
+                                lock (sampleLock)
+                                    sampleArray.Clear();
                                 sampleRate = currentRecord.GetRate();
                                 unitIndex = cardUnit;
                                 digitsIndex = cardDigits;
@@ -370,13 +373,15 @@ namespace talleza
                                         mData[3] = (byte)(data[1] & 0xff);
 
                                         deviceCode = System.Text.Encoding.GetEncoding(KeyLookup.Get(270))
-                                                                 .GetString(mData).Trim();
+                                                                 .GetString(mData).TrimEnd('\0').Trim();
                                     }
                                 }
                                 else
                                     deviceCode = "";
 
                                 ResetAxisX();
+                                cachedAxisYStep = 0;
+                                UpdateAxisYLabels();
                                 statusStrip.Invoke(new Action(() =>
                                 {
                                     statusLabelRate.Text = sampleRate.ToString();
@@ -394,7 +399,8 @@ namespace talleza
                             //read newest
                             if (currentRecord.GetValue() == PackedRecord.OverRange)
                             {
-                                sampleArray.Clear();
+                                lock (sampleLock)
+                                    sampleArray.Clear();
                                 sampleGroupFront = 0;
                                 drawPointIndex = 0;
                             }
@@ -470,7 +476,8 @@ namespace talleza
 
         private void SetSampleData(long value)
         {
-            sampleArray.Add(value);
+            lock (sampleLock)
+                sampleArray.Add(value);
             if (isRecording)
             {
                 if (recorder.IsThrottleEnabled() && recorder.GetThrottleLimit() > 0)
@@ -513,20 +520,24 @@ namespace talleza
                         if (countIndex > PackedRecord.EntryCount)
                         {
                             var listData = new List<long>();
-                            for (var i = 0; i < countIndex - PackedRecord.EntryCount; i++)
-                            {
-                                if (drawPointIndex < sampleArray.Count)
+                            lock (sampleLock)
+                                for (var i = 0; i < countIndex - PackedRecord.EntryCount; i++)
                                 {
-                                    listData.Add(sampleArray[drawPointIndex]);
-                                    drawPointIndex += isDecimated ? 10 : 1;
+                                    if (drawPointIndex < sampleArray.Count)
+                                    {
+                                        listData.Add(sampleArray[drawPointIndex]);
+                                        drawPointIndex += isDecimated ? 10 : 1;
+                                    }
                                 }
-                            }
 
                             AddChartPoints(FmChart, listData);
                         }
                         else if (countIndex > 0)
                         {
-                            AddChartPoint(FmChart, sampleArray[drawPointIndex]);
+                            long point;
+                            lock (sampleLock)
+                                point = sampleArray[drawPointIndex];
+                            AddChartPoint(FmChart, point);
                             drawPointIndex += isDecimated ? 10 : 1;
                         }
                     }
@@ -1091,7 +1102,8 @@ namespace talleza
                 buttonConnect.Text = KeyLookup.Get(458);
             }
 
-            sampleArray.Clear();
+            lock (sampleLock)
+                sampleArray.Clear();
             sampleGroupFront = 0;
             drawPointIndex = 0;
         }
@@ -1167,7 +1179,8 @@ namespace talleza
 
                         labelRecordTime.Text = KeyLookup.Get(348);
                         ClearChartPoint(FmChart);
-                        sampleArray.Clear();
+                        lock (sampleLock)
+                            sampleArray.Clear();
                         sampleGroupFront = 0;
                         drawPointIndex = 0;
                         checkBoxPause.Checked = false;
@@ -1320,6 +1333,8 @@ namespace talleza
         {
             isClosing = true;
             System.Threading.Thread.Sleep(20);
+            if (isRecording)
+                StopRecording();
         }
 
         private void ButtonResetAxisX_Click(object sender, EventArgs e)
@@ -1421,6 +1436,10 @@ namespace talleza
             }
             catch
             {
+            }
+            finally
+            {
+                ping.Dispose();
             }
 
             return false;
@@ -1559,7 +1578,8 @@ namespace talleza
                         words[1] = (ushort)(buffer[2] << 8);
                         try
                         {
-                            ModbusSerialService.WriteHoldingRegisters(17, words);
+                            if (!ModbusSerialService.WriteHoldingRegisters(17, words))
+                                throw new IOException();
                             deviceHeader = null;
                             MessageBox.Show(KeyLookup.Get(1438));
                         }

@@ -352,7 +352,7 @@ namespace talleza.Tests
                 Ui.Click(form, "buttonResetDevice");
                 Assert.True(Ui.Until(() => Ui.Count(Ui.DeviceLog(Ui.CardPort), "reset:") > resets));
 
-                foreach (var code in new[] { "B7", "ABCD", "A01" })
+                void AnswerCode(string code)
                 {
                     said = null;
                     Ui.Answer(input =>
@@ -361,6 +361,11 @@ namespace talleza.Tests
                         Ui.Get<TextBox>(input, "textBoxValue").Text = code;
                         Ui.Get<Button>(input, "btnOk").PerformClick();
                     });
+                }
+
+                foreach (var code in new[] { "B7", "ABCD", "A01" })
+                {
+                    AnswerCode(code);
                     var pause = Ui.Get<CheckBox>(form, "checkBoxPause");
                     pause.Checked = true;      // the write shares the port with the reading timer
                     Ui.Pump(200);
@@ -371,14 +376,8 @@ namespace talleza.Tests
                         Assert.True(Ui.Until(() => Ui.Get<string>(form, "deviceCode") == code));
                 }
 
-                said = null;
                 Properties.Settings.Default.Addr = 9;     // the card does not answer: the write fails
-                Ui.Answer(input =>
-                {
-                    Ui.AnswerMessage(text => said = text);
-                    Ui.Get<TextBox>(input, "textBoxValue").Text = "B7";
-                    Ui.Get<Button>(input, "btnOk").PerformClick();
-                });
+                AnswerCode("B7");
                 Ui.Click(form, "buttonSetDeviceCode");
                 Assert.Equal(KeyLookup.Get(1460), said);
             }

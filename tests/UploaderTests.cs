@@ -24,16 +24,17 @@ namespace talleza.Tests
             public void OnError(string result) => Set("error", result);
         }
 
-        // Posts {"sn":"???>>>"} to 127.0.0.1; a listener answers with the url-safe Base64 of answer (none: refused).
+        // Posts {"sn":"???>>>"} to 127.0.0.1; a listener answers with the url-safe Base64 of answer (null: refused; "": never answers).
         static (Callback cb, string body) Post(string answer)
         {
             var probe = new TcpListener(IPAddress.Loopback, 0);
             probe.Start();
             string url = "http://127.0.0.1:" + ((IPEndPoint)probe.LocalEndpoint).Port + "/";
-            probe.Stop();
+            if (answer != "")
+                probe.Stop();
             string body = null;
             var server = new HttpListener();
-            if (answer != null)
+            if (!string.IsNullOrEmpty(answer))
             {
                 server.Prefixes.Add(url);
                 server.Start();
@@ -55,7 +56,8 @@ namespace talleza.Tests
             }
             finally
             {
-                if (answer != null) server.Close();
+                if (!string.IsNullOrEmpty(answer)) server.Close();
+                probe.Stop();
             }
             return (cb, body);
         }
@@ -77,20 +79,8 @@ namespace talleza.Tests
         {
             var (cb, _) = Post(null);
             Assert.Equal(("error", KeyLookup.Get(576)), (cb.Call, cb.Value));
-
-            var silent = new TcpListener(IPAddress.Loopback, 0);  // takes the connection and never answers
-            silent.Start();
-            try
-            {
-                cb = new Callback();
-                new PayloadUploader("http://127.0.0.1:" + ((IPEndPoint)silent.LocalEndpoint).Port + "/card/register", new JObject(), cb).Post();
-                Assert.True(Ui.Until(() => cb.Done.WaitOne(0), 10000));
-                Assert.Equal(("error", "Timeout"), (cb.Call, cb.Value));
-            }
-            finally
-            {
-                silent.Stop();
-            }
+            (cb, _) = Post("");
+            Assert.Equal(("error", "Timeout"), (cb.Call, cb.Value));
         }
     }
 }
